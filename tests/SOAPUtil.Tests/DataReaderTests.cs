@@ -1,0 +1,44 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using DataReaderClass;
+using Xunit;
+
+namespace SOAPUtil.Tests
+{
+	public class DataReaderTests
+	{
+		// The text SOAPData builds from rows: a header of name,type pairs, then one line a row, '~' between fields.
+		const string Rows = "ID,System.Int32~Note,System.String\n1~first\\r\\nsecond\n2~plain\n3~last\n";
+
+		[Fact]
+		public void ReadsRowsByColumnNameAndGivesBackLineBreaks()
+		{
+			DataReader dr = new DataReader(Rows);
+			Assert.Equal(new[] { "ID", "Note" }, dr.Columns.Keys);
+			Assert.Equal("", dr["ID"]);
+
+			Assert.NotNull(dr.ReadLine());
+			Assert.Equal("1", dr["ID"]);
+			Assert.Equal("first\r\nsecond", dr["Note"]);
+
+			string[] last = dr.LastLine();
+			Assert.Equal(new[] { "3", "last" }, last);
+			Assert.Equal("last", dr["Note"]);
+			Assert.Equal(3, dr.Count);
+			Assert.Null(dr.ReadLine());
+		}
+
+		[Fact]
+		public void ChecksTheShaFingerprintSOAPDataAppends()
+		{
+			string sha = Encoding.UTF8.GetString(new SHA1CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(Rows)));
+			DataReader dr = new DataReader(Rows + "<SHA>" + sha + "</SHA>");
+			dr.ReadLine();
+			Assert.Equal("1", dr["ID"]);
+
+			Exception ex = Assert.Throws<Exception>(() => new DataReader(Rows.Replace("plain", "plane") + "<SHA>" + sha + "</SHA>"));
+			Assert.Equal("CheckSum Error", ex.Message);
+		}
+	}
+}
