@@ -53,6 +53,13 @@ namespace Dymo
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(8)]
         public virtual extern void Quit();
+        [DispId(9)]
+        public virtual extern string FileName
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(10)]
         public virtual extern bool SelectPrinter([In, MarshalAs(UnmanagedType.BStr)] string Printer);
@@ -178,10 +185,6 @@ namespace Dymo
         extern void IDymoAddIn.SysTray([In] bool State);
         [MethodImpl(MethodImplOptions.InternalCall)]
         extern void IDymoAddIn.Quit();
-        /// <summary>
-        /// FileName is reached only through the interfaces, because the class has no public
-        /// property for it. Cast to IDymoAddIn or a later interface to read it.
-        /// </summary>
         extern string IDymoAddIn.FileName
         {
             [MethodImpl(MethodImplOptions.InternalCall)]

@@ -30,7 +30,7 @@ namespace SOAP3
             }
 
             // open master
-            ImageDatabaseOpen = GetConnection(ref dcSqlServerMaster, new string[] { "localhost" });
+            ImageDatabaseOpen = GetConnection(ref dcSqlServerMaster, new string[] { "localhost" }, "");
             // find the image databases
             for (int nCount = 0; nCount++ < 2; )
             {
@@ -602,7 +602,7 @@ namespace SOAP3
             if (!GetConnection(ref AuditsServer, s.Split('|'), "Audits"))
             {
                 // create audits database
-                if (GetConnection(ref AuditsServer, s.Split('|')))
+                if (GetConnection(ref AuditsServer, s.Split('|'), ""))
                 {
                     // Errors are ignored, for example when the database already exists. The
                     // reconnect below decides the outcome.
@@ -655,207 +655,6 @@ namespace SOAP3
 
             // A fresh create returns true without creating the Audit table in this call.
             return true;
-        }
-
-        private void InitPayments()
-        {
-            // Any failure here, from the CREATE or the command builder, is swallowed, and the
-            // table is left without adapter commands.
-            try
-            {
-                // CREATE runs only when the name was missing from sTables. The adapter set-up
-                // below runs either way.
-                if (!sTables.Contains("Payments"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), PaymentID int, PatientID int NOT NULL, VisitID int NOT NULL, InsuranceCoID int, ";
-                    sCreate += "OfficeID int, Description varchar(2048) NOT NULL, PaymentDate datetime NOT NULL, Amount money, Amount2 money, Charge bit, Type int, Reference int, Quantity int, Source varchar(256), Taxable bit, ";
-                    sCreate += "Schedules varchar(256), Deleted bit, PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE Payments " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                // Adapters are kept in da by table name. Repeat calls reuse the adapter and
-                // rebuild only its commands.
-                if (!da.ContainsKey("Payments"))
-                {
-                    da.Add("Payments", new SqlDataAdapter("select * from Payments;", dcSqlServer));
-                }
-                // SqlCommandBuilder needs the select to return a key column. The identity ID
-                // primary key in each table is what lets it build UPDATE and DELETE commands.
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["Payments"]);
-                da["Payments"].InsertCommand = cb.GetInsertCommand();
-                da["Payments"].UpdateCommand = cb.GetUpdateCommand();
-                da["Payments"].DeleteCommand = cb.GetDeleteCommand();
-                // Rows are marked unchanged after a successful Update, so a second Update does not
-                // resend them.
-                da["Payments"].AcceptChangesDuringUpdate = true;
-            }
-            catch
-            {
-            }
-        }
-
-        private void InitInsurance()
-        {
-            try
-            {
-                if (!sTables.Contains("Insurance"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), InsuranceID int, PaymentDate datetime NOT NULL, CompanyID int NOT NULL, Amount money NOT NULL, Reference int NOT NULL, Deleted bit, FullyDistributed bit, PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE Insurance " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                if (!da.ContainsKey("Insurance"))
-                {
-                    da.Add("Insurance", new SqlDataAdapter("select * from Insurance;", dcSqlServer));
-                }
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["Insurance"]);
-                da["Insurance"].InsertCommand = cb.GetInsertCommand();
-                da["Insurance"].UpdateCommand = cb.GetUpdateCommand();
-                da["Insurance"].DeleteCommand = cb.GetDeleteCommand();
-                da["Insurance"].AcceptChangesDuringUpdate = true;
-            }
-            catch
-            {
-            }
-        }
-
-        private void InitInsuranceClaims()
-        {
-            try
-            {
-                if (!sTables.Contains("InsuranceClaims"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), InsuranceClaimID int, PaymentDate datetime NOT NULL, PatientID int NOT NULL, VisitID int NOT NULL, CompanyID int NOT NULL, Amount money NOT NULL, ";
-                    sCreate += "SentOn varchar(256) NOT NULL, Submit bit, Paid bit NOT NULL, Deleted bit, PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE InsuranceClaims " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                if (!da.ContainsKey("InsuranceClaims"))
-                {
-                    da.Add("InsuranceClaims", new SqlDataAdapter("select * from InsuranceClaims;", dcSqlServer));
-                }
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["InsuranceClaims"]);
-                da["InsuranceClaims"].InsertCommand = cb.GetInsertCommand();
-                da["InsuranceClaims"].UpdateCommand = cb.GetUpdateCommand();
-                da["InsuranceClaims"].DeleteCommand = cb.GetDeleteCommand();
-                da["InsuranceClaims"].AcceptChangesDuringUpdate = true;
-            }
-            catch
-            {
-            }
-        }
-
-        private void InitInsuranceCompany()
-        {
-            try
-            {
-                if (!sTables.Contains("InsuranceCompany"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), InsuranceCompanyID int, Name varchar(256) NOT NULL, Address1 varchar(256), Address2 varchar(256), City varchar(256), ";
-                    sCreate += "State varchar(256), Zip varchar(256), Phone varchar(256), Fax varchar(256), DoNotSubmit bit, Qualifier text, PayerID varchar(256), PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE InsuranceCompany " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                if (!da.ContainsKey("InsuranceCompany"))
-                {
-                    da.Add("InsuranceCompany", new SqlDataAdapter("select * from InsuranceCompany;", dcSqlServer));
-                }
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["InsuranceCompany"]);
-                da["InsuranceCompany"].InsertCommand = cb.GetInsertCommand();
-                da["InsuranceCompany"].UpdateCommand = cb.GetUpdateCommand();
-                da["InsuranceCompany"].DeleteCommand = cb.GetDeleteCommand();
-                da["InsuranceCompany"].AcceptChangesDuringUpdate = true;
-
-            }
-            catch
-            {
-            }
-        }
-
-        private void InitProviderInsurance()
-        {
-            try
-            {
-                if (!sTables.Contains("ProviderInsurance"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), ProviderInsuranceID int, ProviderID int, InsuranceID varchar(256), CompanyID int NOT NULL, PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE ProviderInsurance " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                if (!da.ContainsKey("ProviderInsurance"))
-                {
-                    da.Add("ProviderInsurance", new SqlDataAdapter("select * from ProviderInsurance;", dcSqlServer));
-                }
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["ProviderInsurance"]);
-                da["ProviderInsurance"].InsertCommand = cb.GetInsertCommand();
-                da["ProviderInsurance"].UpdateCommand = cb.GetUpdateCommand();
-                da["ProviderInsurance"].DeleteCommand = cb.GetDeleteCommand();
-                da["ProviderInsurance"].AcceptChangesDuringUpdate = true;
-            }
-            catch
-            {
-            }
-        }
-
-        private void InitVisits()
-        {
-            try
-            {
-                if (!sTables.Contains("Visits"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), VisitID int, PatientID int NOT NULL, CaseID int, ProviderID int, ";
-                    sCreate += "VisitDate datetime NOT NULL, LastUpdated datetime, DateOfIllness datetime, InsInfo varchar(256), ";
-                    sCreate += "SignedDate datetime, SignOutTime datetime, SignedBy int, PatientCode varchar(256), SentOn varchar(256), Deleted bit, VisitType int, PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE Visits " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                if (!da.ContainsKey("Visits"))
-                {
-                    da.Add("Visits", new SqlDataAdapter("select * from Visits;", dcSqlServer));
-                }
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["Visits"]);
-                da["Visits"].InsertCommand = cb.GetInsertCommand();
-                da["Visits"].UpdateCommand = cb.GetUpdateCommand();
-                da["Visits"].DeleteCommand = cb.GetDeleteCommand();
-                da["Visits"].AcceptChangesDuringUpdate = true;
-            }
-            catch
-            {
-            }
-        }
-
-        private void InitCases()
-        {
-            try
-            {
-                if (!sTables.Contains("Cases"))
-                {
-                    string sCreate = "(ID int IDENTITY(1,1), CaseID int, ";
-                    sCreate += "Description varchar(2048), ";
-                    sCreate += "PRIMARY KEY (ID))";
-
-                    SqlCommand dcSql = new SqlCommand("CREATE TABLE Cases " + sCreate, dcSqlServer);
-                    dcSql.ExecuteNonQuery();
-                }
-                if (!da.ContainsKey("Cases"))
-                {
-                    da.Add("Cases", new SqlDataAdapter("select * from Cases;", dcSqlServer));
-                }
-                SqlCommandBuilder cb = new SqlCommandBuilder(da["Cases"]);
-                da["Cases"].InsertCommand = cb.GetInsertCommand();
-                da["Cases"].UpdateCommand = cb.GetUpdateCommand();
-                da["Cases"].DeleteCommand = cb.GetDeleteCommand();
-                da["Cases"].AcceptChangesDuringUpdate = true;
-            }
-            catch
-            {
-            }
         }
 
     }

@@ -12,7 +12,7 @@ using System.Security.Cryptography;
 using NewPatient;
 using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 
 namespace SOAP3
 
@@ -96,7 +96,6 @@ namespace SOAP3
             }
             sbKey.Append("}~");
 
-
             if (sProviders.Count == 0 || sOffices.Count == 0)
             {
                 if (sProviders.Count == 0 || sOffices.Count == 0)
@@ -171,7 +170,6 @@ namespace SOAP3
             sbKey.Append(dtOldest.ToString() + "~");
             sbKey.Append(nVisits.ToString() + "~");
 
-            
             string sOldKey = this.ConvertFromBase64<string>(this.GetUserVariable<string>("ProcessInfo"));
             if (sOldKey == null || sOldKey.Length == 0)
             {
@@ -230,7 +228,7 @@ namespace SOAP3
                 }
             }
 
-            return true;
+            return rv;
         }
 
         private bool Validate(string sKey, List<string> sProviders, List<string> sOffices, int nVisits, int nPrimaryProvider, ref bool bRefresh)
@@ -426,7 +424,6 @@ namespace SOAP3
                 {
                     Log("EXCEPTION 4 - Your ZalmeDex key is expiring", "");
                 }
-                
 
             }
             if (m_Type == SOAPData.type.Restricted && sbError.Length == 0)
@@ -608,204 +605,5 @@ namespace SOAP3
             t.Start(sData);
         }
 
-        private void CheckForUpdate(object sParams)
-        {
-            WebRequest req = null;
-            WebResponse response = null;
-            try
-            {
-                string sData = (string)sParams;
-                string url = "http://updates.vendor.example/CheckForUpdate/CheckForUpdate.aspx";
-                req = System.Net.WebRequest.Create(url);
-
-                req.Method = "POST";
-                req.ContentType = "text/xml";
-                StreamWriter writer = new StreamWriter(req.GetRequestStream());
-                writer.WriteLine(sData);
-                writer.Close();
-                response = req.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                
-                response.Close();
-
-                responseStream.Close();
-            }
-            catch (System.Net.WebException cex)
-            {
-                MessageBox.Show("webEx " + cex.Message);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("Ex " + ex.Message);
-            }
-            finally
-            {
-                try
-                {
-                    if (req != null)
-                        req.GetRequestStream().Close();
-                    if (response != null)
-                        response.GetResponseStream().Close();
-                }
-                catch { }
-            }
-        }
-
-        private string CheckSupport(string sData)
-        {
-            WebRequest req = null;
-            WebResponse response = null;
-            try
-            {
-                string url = "http://updates.vendor.example/CheckForUpdate/Support.aspx";
-                req = System.Net.WebRequest.Create(url);
-
-                
-                req.Method = "POST";
-                req.ContentType = "text/xml";
-                StreamWriter writer = new StreamWriter(req.GetRequestStream());
-                writer.WriteLine(sData);
-                writer.Close();
-                response = req.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream);
-                sData = reader.ReadToEnd();
-                reader.Close();
-                response.Close();
-
-                responseStream.Close();
-            }
-            catch (System.Net.WebException cex)
-            {
-                MessageBox.Show(cex.Message);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message);
-            }
-            finally
-            {
-                try
-                {
-                    if (req != null)
-                        req.GetRequestStream().Close();
-                    if (response != null)
-                        response.GetResponseStream().Close();
-                }
-                catch { }
-            }
-            return sData;
-        }
-
-        private string DeSquish(string sKey)
-        {
-            
-            if (sKey.Length < 5 || sKey.StartsWith("#Begin"))
-                return "";
-            try
-            {
-                UTF8Encoding utf8encoder = new UTF8Encoding();
-                byte[] btKey = utf8encoder.GetBytes("CHANGEME");
-                
-                DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
-                MemoryStream memStreamDecodeKey = new MemoryStream(Convert.FromBase64String(sKey));
-
-                CryptoStream decStream = new System.Security.Cryptography.CryptoStream( memStreamDecodeKey, DES.CreateDecryptor(btKey, btKey), CryptoStreamMode.Read);
-
-                StreamReader decodeStreamReader = new System.IO.StreamReader(decStream);
-
-                sKey = decodeStreamReader.ReadToEnd();
-                
-                System.Text.StringBuilder sbKey = new StringBuilder();
-                for (int j = 0; j < sKey.Length; j += 3)
-                {
-                    if (j < sKey.Length - 2)
-                    {
-                        sbKey.Append(sKey[j + 2]);
-                        sbKey.Append(sKey[j]);
-                        sbKey.Append(sKey[j + 1]);
-                    }
-                    else if (j < sKey.Length - 1)
-                    {
-                        sbKey.Append(sKey[j + 1]);
-                        sbKey.Append(sKey[j]);
-                    }
-                    else
-                    {
-                        sbKey.Append(sKey[j]);
-                    }
-                }
-                sKey = sbKey.ToString();
-                string crc = sKey.Substring(sKey.Length - 5);
-                sKey = sKey.Substring(0, sKey.Length - 5);
-                
-                if (SOAPUtil.ByteArrayUtil.CRCUpdate(0, sKey).ToString("00000") != crc)
-                    sKey = string.Empty;
-            }
-            catch { sKey = string.Empty; }
-
-
-            return sKey;
-        }
-
-        private string Squish(string sKey)
-        {
-            ushort crc = SOAPUtil.ByteArrayUtil.CRCUpdate(0, sKey);
-            sKey = sKey + crc.ToString("00000");
-
-            
-            System.Text.StringBuilder sbKey = new System.Text.StringBuilder();
-            for (int j = 0; j < sKey.Length; j += 3)
-            {
-                if (j < sKey.Length - 1)
-                    sbKey.Append(sKey[j + 1]);
-                if (j < sKey.Length - 2)
-                    sbKey.Append(sKey[j + 2]);
-                sbKey.Append(sKey[j]);
-            }
-            sKey = sbKey.ToString();
-            
-            UTF8Encoding utf8encoder = new UTF8Encoding();
-            byte[] btKey = utf8encoder.GetBytes("CHANGEME");
-            DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
-            MemoryStream memStreamEncodeKey = new MemoryStream();
-            CryptoStream encStream = new CryptoStream(memStreamEncodeKey, DES.CreateEncryptor(btKey, btKey), CryptoStreamMode.Write);
-            StreamWriter sw = new StreamWriter(encStream);
-            sw.Write(sKey);
-            sw.Flush();
-            encStream.FlushFinalBlock();
-            sw.Flush();
-            
-            return Convert.ToBase64String(memStreamEncodeKey.GetBuffer(), 0, (int)memStreamEncodeKey.Length);
-        }
-
-        private string Squash(string sKey)
-        {
-            ushort crc = SOAPUtil.ByteArrayUtil.CRCUpdate(0, sKey);
-            sKey = sKey + crc.ToString("00000");
-            System.Text.StringBuilder sbKey = new System.Text.StringBuilder();
-            for (int j = 0; j < sKey.Length; j += 3)
-            {
-                if (j < sKey.Length - 1)
-                    sbKey.Append(sKey[j + 1]);
-                if (j < sKey.Length - 2)
-                    sbKey.Append(sKey[j + 2]);
-                sbKey.Append(sKey[j]);
-            }
-            sKey = sbKey.ToString();
-            UTF8Encoding utf8encoder = new UTF8Encoding();
-            byte[] btKey = utf8encoder.GetBytes("CHANGEME");
-            DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
-            MemoryStream memStreamEncodeKey = new MemoryStream();
-            CryptoStream encStream = new CryptoStream(memStreamEncodeKey, DES.CreateEncryptor(btKey, btKey), CryptoStreamMode.Write);
-            StreamWriter sw = new StreamWriter(encStream);
-            sw.Write(sKey);
-            sw.Close();
-            encStream.Close();
-            byte[] sRetVal = memStreamEncodeKey.ToArray();
-            memStreamEncodeKey.Close();
-            return BitConverter.ToString(sRetVal);
-
-        }
     }
 }

@@ -13,6 +13,7 @@ using System.Security.Cryptography;
 using System.Management;
 using ICSharpCode.SharpZipLib.Zip;
 using DataReaderClass;
+using Jalvinor.TRM.TRMPreview;
 
 namespace SOAP3
 {
@@ -720,6 +721,20 @@ namespace SOAP3
                 }
                 else
                     content = System.Text.Encoding.UTF8.GetBytes(sData);
+                zipFile.Write(content, 0, content.Length);
+            }
+        }
+        private void ExportPatientScans(ZipOutputStream zipFile, int nPatientID, string sPassword, PageProgress pp)
+        {
+            ExportPatientTable(zipFile, "Images", nPatientID, sPassword, pp);
+            DataReader dr = new DataReader(GetDataRow(BuildSelectString("ImageID", "Images") + " WHERE PatientID=" + nPatientID.ToString()));
+            while (dr.ReadLine() != null)
+            {
+                string sBlob = RetrieveBlob(nPatientID.ToString(), dr["ImageID"]);
+                if (sPassword.Length > 0)
+                    sBlob = ZalmeDex.Services.Babel(sBlob, sPassword, zipPW);
+                zipFile.PutNextEntry(new ZipEntry("Blob" + dr["ImageID"]));
+                byte[] content = System.Text.Encoding.UTF8.GetBytes(sBlob);
                 zipFile.Write(content, 0, content.Length);
             }
         }

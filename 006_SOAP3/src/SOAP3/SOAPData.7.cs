@@ -8,6 +8,7 @@ using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.SqlClient;
 using System.Management;
+using Jalvinor.TRM.TRMPreview;
 
 namespace SOAP3
 {

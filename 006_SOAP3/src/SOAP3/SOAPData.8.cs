@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataReaderClass;
+using Jalvinor.TRM.TRMPreview;
 
 namespace SOAP3
 {

@@ -11,6 +11,7 @@ using System.Threading;
 
 using DataReaderClass;
 using ICSharpCode.SharpZipLib.Zip;
+using Jalvinor.TRM.TRMPreview;
 
 namespace SOAP3
 {

@@ -143,6 +143,11 @@ namespace Jalvinor.TRM.TRMPreview
         /// </summary>
         public bool Stop { get { return mbStop; } }
 
+        /// <summary>
+        /// Show or hide the Cancel button.
+        /// </summary>
+        public void ShowCancelButton(bool bShow) { btnCancel.Visible = bShow; }
+
         // ===============================================================================================
         /// <summary>
         /// Handler for the Cancel button click event.
