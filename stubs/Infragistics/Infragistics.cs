@@ -1,6 +1,6 @@
 /*
- * Stand-in for the Infragistics WinForms controls (UltraGauge, UltraToolTipManager), which can't be had here.
- * Plain WinForms with only the types and members that TRMPreview's PageProgress uses: the gauge draws its dial
+ * Stand-in for the Infragistics WinForms controls (UltraGauge, UltraToolTipManager, UltraButton), which can't be had here.
+ * Plain WinForms with only the types and members that TRMPreview's PageProgress and TRMPreviewCtl use: the gauge draws its dial
  * and needles, the tooltip manager hands its text to a WinForms ToolTip.
  */
 using System;
@@ -16,6 +16,11 @@ namespace Infragistics.Win
 	public enum DefaultableBoolean { Default, True, False }
 	public enum ToolTipDisplayStyle { Standard, Office2007 }
 	public class Appearance { }
+}
+
+namespace Infragistics.Win.Misc
+{
+	public class UltraButton : Button { }
 }
 
 namespace Infragistics.Win.UltraWinToolTip

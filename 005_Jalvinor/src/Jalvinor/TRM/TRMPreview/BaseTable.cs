@@ -9,14 +9,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Jalvinor.Reporting.FiberOpticSummary;
 
 using PdfSharp;
 using PdfSharp.Drawing;
-using OtdrDataFormat;
 
-using Jalvinor.Reporting;
-using Jalvinor.TRM.OPMReport;
 
 namespace Jalvinor.TRM.TRMPreview
 {
@@ -156,7 +152,7 @@ namespace Jalvinor.TRM.TRMPreview
 											ScaleValue(rectangleF.Width),
 											ScaleValue(rectangleF.Height));
 			XFont f = new XFont(font.Name, (double)ScaleValue((float)font.Size));
-			xgr.DrawString(text, f, brush, rect, sf);
+			xgr.DrawString(text, f, XConvert.Brush(brush), XConvert.Rect(rect), sf);
 			return;
 		}
 
@@ -166,7 +162,7 @@ namespace Jalvinor.TRM.TRMPreview
 											ScaleValue(rectangleF.Top),
 											ScaleValue(rectangleF.Width),
 											ScaleValue(rectangleF.Height));
-			xgr.DrawRectangle(pen, brush, rect);
+			xgr.DrawRectangle(XConvert.Pen(pen), XConvert.Brush(brush), XConvert.Rect(rect));
 			return;
 		}
 
@@ -176,7 +172,7 @@ namespace Jalvinor.TRM.TRMPreview
 											ScaleValue(rectangleF.Top),
 											ScaleValue(rectangleF.Width),
 											ScaleValue(rectangleF.Height));
-			xgr.DrawRectangle(pen, rect);
+			xgr.DrawRectangle(XConvert.Pen(pen), XConvert.Rect(rect));
 			return;
 		}
 
@@ -185,7 +181,7 @@ namespace Jalvinor.TRM.TRMPreview
 			float left = ScaleValue(x);
 			float top = ScaleValue(y);
 
-			xgr.DrawImage(image, left, top);
+			xgr.DrawImage(XConvert.Image(image), left, top);
 			return;
 		}
 
@@ -196,7 +192,7 @@ namespace Jalvinor.TRM.TRMPreview
 			float dw = ScaleValue(w);
 			float dh = ScaleValue(h);
 
-			xgr.DrawImage(image, left, top, dw, dh);
+			xgr.DrawImage(XConvert.Image(image), left, top, dw, dh);
 			return;
 		}
 
@@ -210,7 +206,7 @@ namespace Jalvinor.TRM.TRMPreview
 											ScaleValue(cellItem.Rect.Width),
 											ScaleValue(cellItem.Rect.Height));
 			XFont f = new XFont(Font.Name, (double)ScaleValue((float)Font.Size));
-			xgr.DrawString(cellItem.Text, f, brush, rect, sf);
+			xgr.DrawString(cellItem.Text, f, XConvert.Brush(brush), XConvert.Rect(rect), sf);
 		}
 
 		/// <summary>

@@ -5,8 +5,6 @@
  * values when rendering.
  */
 using System.Drawing;
-using Jalvinor.Reporting.FiberOpticSummary;
-using OtdrDataFormat;
 using PdfSharp.Drawing;
 
 namespace Jalvinor.TRM.TRMPreview

@@ -16,7 +16,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Jalvinor.CF.AutoTest.Logic;
-using Infragistics.Win.Misc;
 
 namespace Jalvinor.TRM.TRMPreview
 {
@@ -99,7 +98,7 @@ namespace Jalvinor.TRM.TRMPreview
             // a visible glyph; the drawn Text keeps its real spaces.
             string sText = Text;
             sText = sText.Replace(" ", "#");
-            SizeF fSz = xgr.MeasureString(sText, Font);
+            SizeF fSz = XConvert.SizeF(xgr.MeasureString(sText, Font));
             // Without Wrap the size is that of a single unbroken line; with Wrap the same text is
             // measured again against a width limit, which makes it taller.
             if (Wrap)
@@ -116,7 +115,7 @@ namespace Jalvinor.TRM.TRMPreview
                 }
                 // The text is laid out in 90% of the room it has, so the measured height allows
                 // for the extra lines this causes. Example: a width of 200 is measured as 180.
-                fSz = xgr.MeasureString(sText, Font, (int)(width * .9));
+                fSz = XConvert.MeasureString(xgr, sText, Font, (int)(width * .9));
             }
             // Padding is added on both axes after measuring, so Width and Height are the outer
             // size that base sizing and later positioning work with.
@@ -145,7 +144,7 @@ namespace Jalvinor.TRM.TRMPreview
             if (!RenderElement) return;
             // The font is rebuilt on each call at the scaled size, with the same face name as
             // Font.
-            PdfSharp.Drawing.XFont xfont = new PdfSharp.Drawing.XFont(Font.Name, ScaleValue(Font.Size));
+            PdfSharp.Drawing.XFont xfont = new PdfSharp.Drawing.XFont(Font.Name, ScaleValue((float)Font.Size));
             float x = ScaleValue(X);
             float y = ScaleValue(Y);
             float width = ScaleValue(Width);
@@ -159,14 +158,14 @@ namespace Jalvinor.TRM.TRMPreview
                 // the last line is not left out of the box.
                 if (Wrap)
                 {
-                    xgr.DrawString(this.Text, xfont, ForeBrush
-                        , new RectangleF(x, y, width, height + 10), PdfSharp.Drawing.XStringFormat.TopLeft);
+                    xgr.DrawString(this.Text, xfont, XConvert.Brush(ForeBrush)
+                        , XConvert.Rect(new RectangleF(x, y, width, height + 10)), PdfSharp.Drawing.XStringFormat.TopLeft);
                 }
                 else
                 {
                     // Unwrapped text is drawn from a single top-left point with no box, so nothing
                     // limits it to Width.
-                    xgr.DrawString(Text, xfont, ForeBrush, new PointF(x, y), PdfSharp.Drawing.XStringFormat.TopLeft);
+                    xgr.DrawString(Text, xfont, XConvert.Brush(ForeBrush), XConvert.Point(new PointF(x, y)), PdfSharp.Drawing.XStringFormat.TopLeft);
                 }
             }
         }

@@ -1952,9 +1952,12 @@ namespace Jalvinor.TRM.TRMPreview
         private void pd_PrintPage(object sender, PrintPageEventArgs e)
         {
             XGraphics xgr;
-            xgr = XGraphics.FromGraphics(e.Graphics, new XSize(Pages[CurrentPage].Width, Pages[CurrentPage].Height));
-            Pages[CurrentPage].Render(xgr);
-            DrawWatermark(xgr);
+            using (PdfSharp.Forms.GraphicsPage gp = new PdfSharp.Forms.GraphicsPage(e.Graphics, new XSize(Pages[CurrentPage].Width, Pages[CurrentPage].Height)))
+            {
+                xgr = gp.XGraphics;
+                Pages[CurrentPage].Render(xgr);
+                DrawWatermark(xgr);
+            }
             if (CurrentPage < Pages.Count - 1)
             {
                 CurrentPage++;
@@ -2722,7 +2725,7 @@ namespace Jalvinor.TRM.TRMPreview
             {
                 XFont f = new XFont("Arial", 180);
                 SizeF size;
-                size = xgr.MeasureString(TRMRegistry.BetaVersionTag, f);
+                size = XConvert.SizeF(xgr.MeasureString(TRMRegistry.BetaVersionTag, f));
                 xgr.TranslateTransform(boundsRect.Width / 2, boundsRect.Height / 2);
                 xgr.RotateTransform(-Math.Atan(boundsRect.Height / boundsRect.Width) * 180 / Math.PI);
                 xgr.TranslateTransform(-boundsRect.Width / 2, -boundsRect.Height / 2);
@@ -3443,10 +3446,10 @@ namespace Jalvinor.TRM.TRMPreview
                         string sFile;
                         // Element files are looked up under the report culture path first, then
                         // under TemplatePath; a file found in neither is skipped.
-                        sFile = Path.Combine(TRMRegistry.ReportCultureTemplatePath, "Elements\\" + file.Value);
+                        sFile = Path.Combine(TRMRegistry.ReportCultureTemplatePath, Path.Combine("Elements", file.Value));
                         if (!File.Exists(sFile))
                         {
-                            sFile = Path.Combine(TRMRegistry.TemplatePath, "Elements\\" + file.Value);
+                            sFile = Path.Combine(TRMRegistry.TemplatePath, Path.Combine("Elements", file.Value));
                         }
                         if (File.Exists(sFile))
                         {

@@ -1295,24 +1295,24 @@ namespace Jalvinor.TRM.TRMPreview
                     case BorderStyles.None:
                         break;
                     case BorderStyles.Radius:
-                        xgr.DrawRoundedRectangle(BackPen, BackBrush, rc, new Size(nDiam2, nDiam2));
+                        xgr.DrawRoundedRectangle(XConvert.Pen(BackPen), XConvert.Brush(BackBrush), XConvert.Rect(rc), XConvert.Size(new Size(nDiam2, nDiam2)));
                         break;
                     case BorderStyles.Rectangle:
-                        xgr.DrawRectangle(BackPen, BackBrush, rc);
+                        xgr.DrawRectangle(XConvert.Pen(BackPen), XConvert.Brush(BackBrush), XConvert.Rect(rc));
                         break;
                     case BorderStyles.InnerRadius:
-                        xgr.DrawRoundedRectangle(ForePen, BackBrush, rc, new Size(nDiam2, nDiam2));
+                        xgr.DrawRoundedRectangle(XConvert.Pen(ForePen), XConvert.Brush(BackBrush), XConvert.Rect(rc), XConvert.Size(new Size(nDiam2, nDiam2)));
                         break;
                     case BorderStyles.InnerRectangle:
-                        xgr.DrawRectangle(ForePen, BackBrush, rc);
+                        xgr.DrawRectangle(XConvert.Pen(ForePen), XConvert.Brush(BackBrush), XConvert.Rect(rc));
                         break;
                     case BorderStyles.OuterRadius:
-                        xgr.DrawRoundedRectangle(BackPen, BackBrush, rc, new Size(nDiam2, nDiam2));
-                        xgr.DrawRoundedRectangle(ForePen, rcOut, new Size(nDiam2, nDiam2));
+                        xgr.DrawRoundedRectangle(XConvert.Pen(BackPen), XConvert.Brush(BackBrush), XConvert.Rect(rc), XConvert.Size(new Size(nDiam2, nDiam2)));
+                        xgr.DrawRoundedRectangle(XConvert.Pen(ForePen), XConvert.Rect(rcOut), XConvert.Size(new Size(nDiam2, nDiam2)));
                         break;
                     case BorderStyles.OuterRectangle:
-                        xgr.DrawRectangle(BackPen, BackBrush, rc);
-                        xgr.DrawRectangle(ForePen, rcOut);
+                        xgr.DrawRectangle(XConvert.Pen(BackPen), XConvert.Brush(BackBrush), XConvert.Rect(rc));
+                        xgr.DrawRectangle(XConvert.Pen(ForePen), XConvert.Rect(rcOut));
                         break;
                 }
             }

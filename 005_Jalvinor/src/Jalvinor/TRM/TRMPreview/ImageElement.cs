@@ -350,13 +350,13 @@ namespace Jalvinor.TRM.TRMPreview
                 // look undistorted only because SizeElement already gave the element the image's
                 // aspect ratio.
                 case ImageSizing.Stretch:                                                                                           //Stretch the image software to fit within the image element space.
-                    xgr.DrawImage((XImage)Image, x, y, w, h);
+                    xgr.DrawImage(XConvert.Image(Image), x, y, w, h);
                     break;
                 case ImageSizing.FixedWidth:                                                                                        //Stretch the image to fit within the element space but maintain the height to width ratio of the image.
-                    xgr.DrawImage((XImage)Image, x, y, w, h);                                                                      //Height of element is alreadys scaled to height to width ratio of image
+                    xgr.DrawImage(XConvert.Image(Image), x, y, w, h);                                                                      //Height of element is alreadys scaled to height to width ratio of image
                     break;
                 case ImageSizing.FixedHeight:
-                    xgr.DrawImage((XImage)Image, x, y, w, h);
+                    xgr.DrawImage(XConvert.Image(Image), x, y, w, h);
                     break;
                 case ImageSizing.FixedAspect:                                                                                       //Stretch the image to fig within the image element space but maintain the height to width ratio of the image and use the element boundaries as a border for the image.
                     x1 = 0;                                                                                                         //Set the left coordinate of the new image size to the images left edge
@@ -406,12 +406,12 @@ namespace Jalvinor.TRM.TRMPreview
                     // destination rectangle.
                     r1 = new RectangleF(0, 0, ScaleValue(Image.Width), ScaleValue(Image.Height));
                     r2 = new RectangleF(x1, y1, wNew, hNew);
-                    xgr.DrawImage((XImage)Image, r2, r1, XGraphicsUnit.Point);
+                    xgr.DrawImage(XConvert.Image(Image), XConvert.Rect(r2), XConvert.Rect(r1), XGraphicsUnit.Point);
                     break;
                 case ImageSizing.Center:                                                                                            //Draw the image in the center of the image element area based on the size of the image
                     // Center draws at natural scaled size with no fitting, so an image larger than
                     // the element spills past its edges equally on each side.
-                    xgr.DrawImage((XImage)Image, x + w / 2 - ScaleValue(Image.Width) / 2, y + h / 2 - ScaleValue(Image.Height) / 2);
+                    xgr.DrawImage(XConvert.Image(Image), x + w / 2 - ScaleValue(Image.Width) / 2, y + h / 2 - ScaleValue(Image.Height) / 2);
                     break;
                 case ImageSizing.Clip:                                                                                              //Use the upper left portion of the image as needed to fit in the element space
                     x1 = 0;                                                                                                         //Set the left coordinate of the new image size to the images left edge
@@ -427,7 +427,7 @@ namespace Jalvinor.TRM.TRMPreview
                         hNew = h;                                                                                                   //If so, the height of the new image is the element height
                     r1 = new RectangleF(x1, y1, wNew, hNew);                                                                        //Create a new rectangle that will form the new size for the image
                     r2 = new RectangleF(x, y, wNew, hNew);                                                                          //Create a rectangle for the area on the rendering area to draw the image in.
-                    xgr.DrawImage((XImage)Image, r2, r1, XGraphicsUnit.Point);                                                     //Draw the clipped image in the area defined as the element
+                    xgr.DrawImage(XConvert.Image(Image), XConvert.Rect(r2), XConvert.Rect(r1), XGraphicsUnit.Point);                                                     //Draw the clipped image in the area defined as the element
                     break;
                 case ImageSizing.Crop:                                                                                              //Use the center portion of the image as needed to fit in the element space
                     if (ScaleValue(Image.Width) > w)                                                                                //Test if the width of the iamge is larger than the element area
@@ -457,13 +457,13 @@ namespace Jalvinor.TRM.TRMPreview
                     // The kept portion is centered in the element, so a dimension smaller than the
                     // element gets equal margins on both sides.
                     r2 = new RectangleF(x + w / 2 - wNew / 2, y + h / 2 - hNew / 2, wNew, hNew);                                    //Create a new area for the image sized by the width and height of the image and the image element area
-                    xgr.DrawImage((XImage)Image, r2, r1, XGraphicsUnit.Point);                                                     //Draw the cropped image in the area defined as the element
+                    xgr.DrawImage(XConvert.Image(Image), XConvert.Rect(r2), XConvert.Rect(r1), XGraphicsUnit.Point);                                                     //Draw the cropped image in the area defined as the element
                     break;
                 case ImageSizing.None:                                                                                              //handle this and default by drawing the image at natural size at the current origin.
                 // None and any unlisted value draw into the full element rectangle, the same as
                 // Stretch.
                 default:
-                    xgr.DrawImage((XImage)Image, x, y, w, h);
+                    xgr.DrawImage(XConvert.Image(Image), x, y, w, h);
                     break;
             }
         }

@@ -230,7 +230,7 @@ namespace Jalvinor.TRM.TRMPreview
                 {
                     fRowHeight = 120;
                 }
-                SizeF s = xgr.MeasureString("A", Font);
+                SizeF s = XConvert.SizeF(xgr.MeasureString("A", Font));
                 fRowHeight += s.Height * 4f;
                 Height = fRowHeight * nRows;
                 ResizeElement = false;
@@ -333,20 +333,20 @@ namespace Jalvinor.TRM.TRMPreview
                                 lImageItems[lImageItems.Keys[k]].Images[lImageItems[lImageItems.Keys[k]].Images.Keys[0]].Width;
                             nWidth = (int)lRows[n].Width;
                         }
-                        XFont xff = new XFont(Font.Name, ScaleValue(Font.Size));
+                        XFont xff = new XFont(Font.Name, ScaleValue((float)Font.Size));
                         // Draws two label lines, the fibre number then the end location, and
                         // places the photo under them. Loc2 is shown for REPORT_ONE_SITE data and
                         // Loc1 otherwise. Coordinates are in layout units and pass through
                         // ScaleValue when drawn.
                         string s = "Fiber: " + lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[0]].FiberNumber.ToString();
-                        xgr.DrawString(s, xff, ForeBrush, ScaleValue(x), ScaleValue(y));
-                        SizeF sf = xgr.MeasureString("A", Font);
+                        xgr.DrawString(s, xff, XConvert.Brush(ForeBrush), ScaleValue(x), ScaleValue(y));
+                        SizeF sf = XConvert.SizeF(xgr.MeasureString("A", Font));
                         y += (int)sf.Height;
                         s = "End : " + (lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[0]].Type == Jalvinor.CF.Settings.ResultsItemType.REPORT_ONE_SITE ? lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[0]].Loc2 : lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[0]].Loc1);
-                        xgr.DrawString(s, xff, ForeBrush, ScaleValue(x), ScaleValue(y));
+                        xgr.DrawString(s, xff, XConvert.Brush(ForeBrush), ScaleValue(x), ScaleValue(y));
                         y = (int)(y + sf.Height);
                         RectangleF r = new RectangleF(ScaleValue(x), ScaleValue(y), ScaleValue(nWidth), ScaleValue(nHeight));
-                        xgr.DrawImage(lImageItems[lImageItems.Keys[k]].Images[lImageItems[lImageItems.Keys[k]].Images.Keys[0]], r);
+                        xgr.DrawImage(XConvert.Image(lImageItems[lImageItems.Keys[k]].Images[lImageItems[lImageItems.Keys[k]].Images.Keys[0]]), XConvert.Rect(r));
                         // The fibre's second photo sits 5 units right of the first at the same top
                         // and is sized by the same rules. Its end label is drawn one text line
                         // above its top, level with the first photo's end label.
@@ -363,9 +363,9 @@ namespace Jalvinor.TRM.TRMPreview
                                 nWidth = (int)lRows[n].Width;
                             }
                             r = new RectangleF(ScaleValue(x), ScaleValue(y), ScaleValue(nWidth), ScaleValue(nHeight));
-                            xgr.DrawImage(lImageItems[lImageItems.Keys[k]].Images[lImageItems[lImageItems.Keys[k]].Images.Keys[1]], r);
+                            xgr.DrawImage(XConvert.Image(lImageItems[lImageItems.Keys[k]].Images[lImageItems[lImageItems.Keys[k]].Images.Keys[1]]), XConvert.Rect(r));
                             s = "End : " + (lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[1]].Type == Jalvinor.CF.Settings.ResultsItemType.REPORT_ONE_SITE ? lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[1]].Loc2 : lImageItems[lImageItems.Keys[k]].Data[lImageItems[lImageItems.Keys[k]].Data.Keys[1]].Loc1);
-                            xgr.DrawString(s, xff, ForeBrush, r.Left, ScaleValue( y - sf.Height));
+                            xgr.DrawString(s, xff, XConvert.Brush(ForeBrush), r.Left, ScaleValue( y - sf.Height));
                         }
                         y += lImageItems[lImageItems.Keys[k]].Images[lImageItems[lImageItems.Keys[k]].Images.Keys[0]].Height;
                     }

@@ -64,7 +64,7 @@ namespace Jalvinor.TRM.TRMPreview
 
             // Spaces are measured as '#', so each counts with the width of that glyph.
             txt = txt.Replace(" ", "#");
-            SizeF size = xgr.MeasureString(txt,Font);
+            SizeF size = XConvert.SizeF(xgr.MeasureString(txt,Font));
             if (Wrap)
             {
                 // A negative MaxWidth means no set limit: the width comes from the nearest sized
@@ -78,7 +78,7 @@ namespace Jalvinor.TRM.TRMPreview
                     fMax = sp.ParentWithWidth.ContentRect.Width - sp.HorizPadding - Parent.LeftOffset - Parent.RightOffset;
 
                 }
-                size = xgr.MeasureString(txt,Font,(int)(fMax*0.9));
+                size = XConvert.MeasureString(xgr,txt,Font,(int)(fMax*0.9));
             }
             Width = size.Width + LeftPadding + RightPadding;
             Height = size.Height + TopPadding + BottomPadding;
@@ -87,7 +87,7 @@ namespace Jalvinor.TRM.TRMPreview
 
         internal override void Render(XGraphics xgr)
         {
-            PdfSharp.Drawing.XFont xfont = new PdfSharp.Drawing.XFont(Font.Name,ScaleValue(Font.Size));
+            PdfSharp.Drawing.XFont xfont = new PdfSharp.Drawing.XFont(Font.Name,ScaleValue((float)Font.Size));
             float x = ScaleValue(X);
             float y = ScaleValue(Y);
             float w = ScaleValue(Width);
@@ -128,11 +128,11 @@ namespace Jalvinor.TRM.TRMPreview
                     //	x,y unchanged
                     //	height increased
                     //	width unchanged
-                    xgr.DrawString(txt,xfont,this.ForeBrush,new RectangleF(x,y,w,h+10),XStringFormats.TopLeft);
+                    xgr.DrawString(txt,xfont,XConvert.Brush(this.ForeBrush),XConvert.Rect(new RectangleF(x,y,w,h+10)),XStringFormats.TopLeft);
                 }
                 else
                 {
-                    xgr.DrawString(txt,xfont,this.ForeBrush,new PointF(x,y),XStringFormats.TopLeft);
+                    xgr.DrawString(txt,xfont,XConvert.Brush(this.ForeBrush),XConvert.Point(new PointF(x,y)),XStringFormats.TopLeft);
                 }
             }
         }

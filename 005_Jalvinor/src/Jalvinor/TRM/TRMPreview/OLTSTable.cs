@@ -186,7 +186,7 @@ namespace Jalvinor.TRM.TRMPreview
                 // The width of "Fiber" sets the fiber column width, and its height sets the row
                 // height: header and fiber rows are two text lines tall, one for M/R and one for
                 // R/M.
-                SizeF size = xgr.MeasureString("Fiber", this.Font);
+                SizeF size = XConvert.SizeF(xgr.MeasureString("Fiber", this.Font));
 
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;

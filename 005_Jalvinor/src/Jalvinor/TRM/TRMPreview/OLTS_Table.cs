@@ -23,7 +23,6 @@ using Jalvinor.CF.Settings;
 using Jalvinor.CF.TestData;
 using Jalvinor.TRM.AppSettings;
 using Jalvinor.TRM.Calc;
-using Jalvinor.TRM.OPMReport;
 using Jalvinor.TRM.RulesSelection;
 using Jalvinor.Windows.Otdr;
 
@@ -168,7 +167,7 @@ namespace Jalvinor.TRM.TRMPreview
                 {
                     base.SizeElement(xgr);
                 }
-                SizeF headerSize = xgr.MeasureString("Fiber", Font);
+                SizeF headerSize = XConvert.SizeF(xgr.MeasureString("Fiber", Font));
                 XStringFormat sFormat = new XStringFormat();
                 sFormat.Alignment = XStringAlignment.Center;
                 sFormat.LineAlignment = XLineAlignment.Center;
@@ -295,10 +294,10 @@ namespace Jalvinor.TRM.TRMPreview
                     Text = string.Empty;
                     return;
                 }
-                headerSize = xgr.MeasureString("W", Font);
+                headerSize = XConvert.SizeF(xgr.MeasureString("W", Font));
                 // Rule mark cells are roughly square: their width is the text line height plus 2.
                 float letterW = headerSize.Height + 2;
-                headerSize = xgr.MeasureString("Fiber", Font);
+                headerSize = XConvert.SizeF(xgr.MeasureString("Fiber", Font));
                 // The Fiber column, and the M-R/R-M label column created after it, are each as
                 // wide as the word "Fiber" plus 10.
                 newRect = new RectangleF(newRect.Left, newRect.Top, headerSize.Width + 10, newRect.Height);

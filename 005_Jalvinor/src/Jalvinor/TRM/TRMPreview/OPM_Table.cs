@@ -36,7 +36,7 @@ namespace Jalvinor.TRM.TRMPreview
 
                 // The height of one measured line of text serves as the row height throughout the
                 // table.
-                SizeF DataSize = xgr.MeasureString("Fiber", this.Font, (int)this.Width);
+                SizeF DataSize = XConvert.MeasureString(xgr, "Fiber", this.Font, (int)this.Width);
 
                 XStringFormat format = new XStringFormat();
                 format.Alignment = XStringAlignment.Center;
@@ -57,7 +57,7 @@ namespace Jalvinor.TRM.TRMPreview
 				// and one unknown reference is enough to add a note row at the end.
 				for (int n = 0; n < Doc.OPMReports[Key].Items.Count; n++)
 				{
-					CFReportOPM.OPMItem item = Doc.OPMReports[Key].Items[n];
+					OPMItem item = Doc.OPMReports[Key].Items[n];
 					if (item.MeasurementType == MeasurementType.OPM)
 					{
 						if (!FiberNumbers.Contains(item.FiberNumber))
@@ -217,7 +217,7 @@ namespace Jalvinor.TRM.TRMPreview
 				// its fiber's row under the column of its direction and wavelength.
 				for (int n = 0; n < Doc.OPMReports[Key].Items.Count; n++)
 				{
-					CFReportOPM.OPMItem item = Doc.OPMReports[Key].Items[n];
+					OPMItem item = Doc.OPMReports[Key].Items[n];
                     if (fiberDictionary.ContainsKey(item.FiberNumber))
 					{
 						string sFiber = item.FiberNumber.ToString();

@@ -8,7 +8,6 @@
  */
 using System;
 using System.Drawing;
-using Jalvinor.Reporting;
 using Jalvinor.CF;
 using Jalvinor.CF.IO;
 using Jalvinor.CF.TestData;
@@ -57,7 +56,7 @@ namespace Jalvinor.TRM.TRMPreview
                 }
                 // The measured "Fiber" string gives the height of one text line and the width of
                 // the fiber number column.
-                size = xgr.MeasureString("Fiber", this.Font, (int)this.Width);
+                size = XConvert.MeasureString(xgr, "Fiber", this.Font, (int)this.Width);
                 format = new PdfSharp.Drawing.XStringFormat()
                 {
                     Alignment = PdfSharp.Drawing.XStringAlignment.Center,

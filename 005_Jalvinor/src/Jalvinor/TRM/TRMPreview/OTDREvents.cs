@@ -92,7 +92,7 @@ namespace Jalvinor.TRM.TRMPreview
             BaseRects.Clear();
 
             if (this.ContentRect.Width < 0) base.SizeElement(xgr);
-            SizeF fSize = xgr.MeasureString("Fiber", Font, (int)Width);
+            SizeF fSize = XConvert.MeasureString(xgr, "Fiber", Font, (int)Width);
             XStringFormat XSFormat = new XStringFormat();
             XSFormat.Alignment = XStringAlignment.Center;
             XSFormat.LineAlignment = XLineAlignment.Center;

@@ -91,7 +91,7 @@ namespace Jalvinor.TRM.TRMPreview
                 }
                 // One text line, measured on the fibre label, sets every row height and the first
                 // column's width.
-                SizeF sfDef = xgr.MeasureString("Fiber", Font, (int)Width);
+                SizeF sfDef = XConvert.MeasureString(xgr, "Fiber", Font, (int)Width);
                 // The header is two lines tall and inset by 5 from the padding on each side.
                 // HeaderCol0 spans both lines, and HeaderRow0 is the first line to its right.
                 RectangleF rf = new RectangleF(5 + LeftPadding, 5 + TopPadding, ContentRect.Width - 10, sfDef.Height * 2);

@@ -39,7 +39,7 @@ namespace Jalvinor.TRM.TRMPreview
             if (this.ContentRect.Width < 0) base.SizeElement(xgr);
             // One measured line of text sets every row height, and all vertical sizes below are
             // multiples of fSize.Height.
-            SizeF fSize = xgr.MeasureString("Fiber", Font, (int)Width);
+            SizeF fSize = XConvert.MeasureString(xgr, "Fiber", Font, (int)Width);
             XStringFormat XSFormat = new XStringFormat();
             XSFormat.Alignment = XStringAlignment.Center;
             XSFormat.LineAlignment = XLineAlignment.Center;

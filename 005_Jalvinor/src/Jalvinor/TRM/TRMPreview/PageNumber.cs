@@ -8,7 +8,7 @@ using PdfSharp.Drawing;
 
 namespace Jalvinor.TRM.TRMPreview
 {
-	internal class PageNumber : Jalvinor.Reporting.Element
+	internal class PageNumber : Element
 	{
 		public PageNumber()
 		{
@@ -27,7 +27,7 @@ namespace Jalvinor.TRM.TRMPreview
 			string s = this.Text;
 			// The size comes from the text before the "#" runs are collapsed, so a marker such as
 			// "##" adds its full measured width.
-			System.Drawing.SizeF sf = xgr.MeasureString(s, this.Font);
+			System.Drawing.SizeF sf = XConvert.SizeF(xgr.MeasureString(s, this.Font));
 			this.Width = sf.Width + (this.LeftPadding + this.RightPadding);
 			this.Height = sf.Height + (this.TopPadding + this.BottomPadding);
 
@@ -64,9 +64,9 @@ namespace Jalvinor.TRM.TRMPreview
 			{
 				base.Render (xgr);
 				if (this.Wrap)
-					xgr.DrawString(s, f, this.ForeBrush, new System.Drawing.RectangleF(x, y, w, h + 10), XStringFormat.TopLeft);
+					xgr.DrawString(s, f, XConvert.Brush(this.ForeBrush), XConvert.Rect(new System.Drawing.RectangleF(x, y, w, h + 10)), XStringFormat.TopLeft);
 				else
-					xgr.DrawString(s, f, this.ForeBrush, new System.Drawing.PointF(x, y), XStringFormat.TopLeft);
+					xgr.DrawString(s, f, XConvert.Brush(this.ForeBrush), XConvert.Point(new System.Drawing.PointF(x, y)), XStringFormat.TopLeft);
 			}
 		}
 		#endregion

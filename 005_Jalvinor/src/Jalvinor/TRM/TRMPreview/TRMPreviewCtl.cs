@@ -18,7 +18,6 @@ using PdfSharp.Pdf;
 
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinToolTip;
-using Jalvinor.Reporting;
 
 namespace Jalvinor.TRM.TRMPreview
 {
@@ -144,7 +143,7 @@ namespace Jalvinor.TRM.TRMPreview
 		/// <summary>
 		/// Get at the underlying document in case it must have named destinations added
 		/// </summary>
-		public Jalvinor.Reporting.Document Document { get { return doc; } }
+		public Document Document { get { return doc; } }
 		/// <summary>
 		/// Get the displayed rectangle in its native coordinates.
 		/// </summary>

@@ -12,8 +12,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Jalvinor.CF.OTDR.Logic;
-using Jalvinor.Reporting;
-using Jalvinor.Reporting.FiberOpticSummary;
 using Jalvinor.TRM.AppSettings;
 using Jalvinor.Windows.Otdr;
 using PdfSharp.Drawing;

@@ -85,7 +85,7 @@ namespace Jalvinor.TRM.TRMPreview {
 			float x2 = this.ScaleValue( this.x2 );
 			float y2 = this.ScaleValue( this.y2 );
 
-			xgr.DrawLine((PdfSharp.Drawing.XPen)this.ForePen,x,y,x2,y2);
+			xgr.DrawLine(XConvert.Pen(this.ForePen),x,y,x2,y2);
 		}
 
 		float x, y, x2, y2;
@@ -126,7 +126,7 @@ namespace Jalvinor.TRM.TRMPreview {
 					if (n>0) {
 						float fFrac = fDist/nLinkLength;
 						float fActualDist = fDist - fPrev;
-						SizeF sizef = xgr.MeasureString(fActualDist.ToString("0.00"),Font);
+						SizeF sizef = XConvert.SizeF(xgr.MeasureString(fActualDist.ToString("0.00"),Font));
 						points.Add(new LineEvent(fActualDist,x+(x2-x)*fFrac,y,trace.Events[n]));
 					}
 					fPrev = fDist;
@@ -141,7 +141,7 @@ namespace Jalvinor.TRM.TRMPreview {
 				LineEvent lineEvent = points[n];
 				float xCurr = lineEvent.PointF.X;
 				if (!lineEvent.TopOfLine) {
-					SizeF sizef = xgr.MeasureString(lineEvent.ToString(),Font);
+					SizeF sizef = XConvert.SizeF(xgr.MeasureString(lineEvent.ToString(),Font));
 					float fLeft = (float)(xPrev + (xCurr-xPrev)/2.0F - sizef.Width/2.0F);
 
 					// Walks back through the labels already placed; while the new label's top-left
@@ -168,13 +168,13 @@ namespace Jalvinor.TRM.TRMPreview {
 		/// </summary>
 		internal override void Render(PdfSharp.Drawing.XGraphics xgr) {
 			if (Parent != null) {
-				PdfSharp.Drawing.XFont xfont = new PdfSharp.Drawing.XFont(Font.Name,ScaleValue(Font.Size));
+				PdfSharp.Drawing.XFont xfont = new PdfSharp.Drawing.XFont(Font.Name,ScaleValue((float)Font.Size));
 				float px = ScaleValue(x);
 				float py = ScaleValue(y);
 				float px2 = ScaleValue(x2);
 				float py2 = ScaleValue(y2);
 				float wScaled = ScaleValue(this.w);
-				xgr.DrawLine((PdfSharp.Drawing.XPen)this.BackPen,px,py,px2,py2);
+				xgr.DrawLine(XConvert.Pen(this.BackPen),px,py,px2,py2);
 				float xPrev = 0;
 				for (int n = 0; n < points.Count; n++) {
 					LineEvent lineEvent = points[n];
@@ -185,7 +185,7 @@ namespace Jalvinor.TRM.TRMPreview {
 					if ((lineEvent.Event != null) && lineEvent.Event.IsLossFail) {
 						xgr.DrawRectangle((PdfSharp.Drawing.XBrush)PdfSharp.Drawing.XBrushes.Red,pointf.X - wScaled/2,pointf.Y - wScaled/2,wScaled,wScaled);
 					} else if (lineEvent.TopOfLine) {
-						xgr.DrawRectangle(ForeBrush,pointf.X - wScaled/2,pointf.Y - wScaled/2,wScaled,wScaled);
+						xgr.DrawRectangle(XConvert.Brush(ForeBrush),pointf.X - wScaled/2,pointf.Y - wScaled/2,wScaled,wScaled);
 					} else {
 						xgr.DrawRectangle((PdfSharp.Drawing.XBrush)PdfSharp.Drawing.XBrushes.Green,pointf.X - wScaled/2,pointf.Y - wScaled/2,wScaled,wScaled);
 					}
@@ -194,14 +194,14 @@ namespace Jalvinor.TRM.TRMPreview {
 					// by the offset found while positioning, and reflective events also get a
 					// vertical tick across the line.
 					if (lineEvent.TopOfLine) {
-						xgr.DrawString(lineEvent.ToString(),xfont,this.ForeBrush,pointf.X,pointf.Y - 20);
+						xgr.DrawString(lineEvent.ToString(),xfont,XConvert.Brush(this.ForeBrush),pointf.X,pointf.Y - 20);
 					} else {
-						SizeF sizef = xgr.MeasureString(lineEvent.ToString(),xfont);
+						SizeF sizef = XConvert.SizeF(xgr.MeasureString(lineEvent.ToString(),xfont));
 						float left = (float)(xPrev + (fCurrX-xPrev)/2.0F - sizef.Width/2.0F);
 					
-						xgr.DrawString(lineEvent.ToString(),xfont,this.ForeBrush,left,pointf.Y + ScaleValue(lineEvent.TextOffset) + 10);
+						xgr.DrawString(lineEvent.ToString(),xfont,XConvert.Brush(this.ForeBrush),left,pointf.Y + ScaleValue(lineEvent.TextOffset) + 10);
 						if (lineEvent.Event.IsReflective) {
-							xgr.DrawLine((PdfSharp.Drawing.XPen)this.BackPen,pointf.X,pointf.Y - 10,pointf.X,pointf.Y + 10);
+							xgr.DrawLine(XConvert.Pen(this.BackPen),pointf.X,pointf.Y - 10,pointf.X,pointf.Y + 10);
 						}
 					}
 					xPrev = fCurrX;
