@@ -100,7 +100,7 @@ public static class Host
 			foreach (int wl in new[] { 1310, 1550 })
 				WriteTrace(Path.Combine(cable, string.Format("SiteA_SiteB_C1_{0}_{1}.sor", fiber, wl)), fiber, wl, fiber == 2 ? 1.2f : 0.1f);
 		File.WriteAllText(Path.Combine(cable, "C1.opm"), "Job=Demo\nEnd1=SiteA\nEnd2=SiteB\nCable=C1\nFiberType=Singlemode\nLength=3000\n" +
-			"Date=2026-12-01T10:00:00\nRules=TIA-568-SM:Cabling\nOLTS,1,1310,AZ,-11.2,-10.0\nOLTS,1,1550,AZ,-10.9,-10.0\n" +
+			"Date=2026-12-01T10:00:00\nRules=Link-SM:Cabling,TIA-568-SM:Cabling\nOLTS,1,1310,AZ,-11.2,-10.0\nOLTS,1,1550,AZ,-10.9,-10.0\n" +
 			"OLTS,2,1310,AZ,-14.5,-10.0\nOLTS,2,1550,AZ,-14.1,-10.0\n");
 		using (Bitmap bmp = new Bitmap(64, 48))
 		{
@@ -135,7 +135,7 @@ public static class Host
 			points[i] = i >= 3000 ? 25000 : (int)((i * atten / 1000 + (i >= 1000 ? spliceLoss : 0) + (i >= 2000 ? 0.3f : 0)) * 1000);
 		t.DataPoints = points;
 		t.LinkLoss = (int)((3 * atten + spliceLoss + 0.3f) * 1000);
-		t.LinkORL = 35000;
+		t.LinkORL = -35500;
 		t.Markers = new[] { 0, t.Events[3].Time };
 		using (Stream s = File.Create(file)) new SORFormatProvider().Save(t, s, false);
 	}

@@ -51,9 +51,9 @@ namespace Jalvinor.CF.TestData
 			{
 				case ".sor":
 					return Jalvinor.CF.IO.OTDR.SOR.SORFormatProvider.ReadFiberType(fileName) == FiberTypes.Multimode
-						? ResultsItemType.MultiModeSOR : ResultsItemType.SingleModeSOR;
-				case ".s13": case ".s15": return ResultsItemType.SingleModeOTDR;
-				case ".m13": case ".m85": return ResultsItemType.MultiModeOTDR;
+						? ResultsItemType.MultiModeOTDR : ResultsItemType.SingleModeOTDR;
+				case ".s13": case ".s15": return ResultsItemType.SingleModeSOR;
+				case ".m13": case ".m85": return ResultsItemType.MultiModeSOR;
 				case ".opm": return ResultsItemType.OPM;
 				case ".bmp": return ResultsItemType.Bitmap;
 				case ".jpg": case ".jpeg": case ".png": case ".gif": return ResultsItemType.Image;
@@ -79,11 +79,11 @@ namespace Jalvinor.CF.TestData
 			for (int i = 0; i < folders.Length - 1; i++)
 			{
 				string f = folders[i], name = Path.GetFileNameWithoutExtension(f);
-				if (f.EndsWith(".job", StringComparison.OrdinalIgnoreCase)) { Job = name; RootFolder = string.Join(Path.DirectorySeparatorChar.ToString(), folders, 0, i); }
+				if (f.EndsWith(".job", StringComparison.OrdinalIgnoreCase)) Job = name;
 				else if (f.EndsWith(".rte", StringComparison.OrdinalIgnoreCase)) Route = name;
 				else if (f.EndsWith(".cbl", StringComparison.OrdinalIgnoreCase)) CableID = name;
 			}
-			if (RootFolder.Length == 0) RootFolder = Path.GetDirectoryName(fileName) ?? "";
+			RootFolder = Path.GetDirectoryName(fileName) ?? "";
 			string[] parts = Path.GetFileNameWithoutExtension(fileName).Split('_');
 			if (parts.Length >= 5)
 			{

@@ -42,19 +42,25 @@ namespace PdfSharp.Forms
 			return File.ReadAllBytes(Path.Combine(FontFolder, faceName + ".ttf"));
 		}
 
-		/// <summary>Draws a page through render into a PDF and rasterises it with pdftoppm at dpi.</summary>
+		/// <summary>Draws a page through render into a PDF and rasterises it at dpi.</summary>
 		public static Bitmap RenderPage(XSize size, Action<XGraphics> render, double dpi)
 		{
 			Install();
+			PdfDocument doc = new PdfDocument();
+			PdfPage page = doc.AddPage();
+			page.Width = size.Width;
+			page.Height = size.Height;
+			using (XGraphics xgr = XGraphics.FromPdfPage(page))
+				render(xgr);
+			return Rasterise(doc, dpi);
+		}
+
+		/// <summary>The first page of a PDF as a bitmap, made by poppler's pdftoppm.</summary>
+		public static Bitmap Rasterise(PdfDocument doc, double dpi)
+		{
 			string pdf = Path.GetTempFileName(), png = pdf + "-img";
 			try
 			{
-				PdfDocument doc = new PdfDocument();
-				PdfPage page = doc.AddPage();
-				page.Width = size.Width;
-				page.Height = size.Height;
-				using (XGraphics xgr = XGraphics.FromPdfPage(page))
-					render(xgr);
 				doc.Save(pdf);
 				ProcessStartInfo psi = new ProcessStartInfo("pdftoppm", string.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"-png -singlefile -r {0:0.##} \"{1}\" \"{2}\"", Math.Max(1, dpi), pdf, png));
@@ -96,16 +102,8 @@ namespace PdfSharp.Forms
 		public void Dispose()
 		{
 			XGraphics.Dispose();
-			using (Bitmap bmp = FontResolver.RenderPage(size, x => x.DrawImage(XImage.FromStream(Save()), 0, 0, size.Width, size.Height), 150))
+			using (Bitmap bmp = FontResolver.Rasterise(doc, 150))
 				graphics.DrawImage(bmp, new RectangleF(0, 0, (float)size.Width, (float)size.Height));
-		}
-
-		MemoryStream Save()
-		{
-			MemoryStream ms = new MemoryStream();
-			doc.Save(ms, false);
-			ms.Position = 0;
-			return ms;
 		}
 	}
 

@@ -868,7 +868,9 @@ namespace Jalvinor.TRM.TRMPreview
                 int nIndex = list[i].LastIndexOf("_");
                 if (nIndex > 0)
                 {
-                    string sFiberNumber = Path.GetFileNameWithoutExtension(list[i].Substring(nIndex + 1));
+                    // Site1_Site2_Cable_Fiber_Wavelength: the fiber number is the part before the wavelength.
+                    int nStart = list[i].LastIndexOf("_", nIndex - 1) + 1;
+                    string sFiberNumber = list[i].Substring(nStart, nIndex - nStart);
                     try
                     {
                         int nFiberNumber = Convert.ToInt32(sFiberNumber);

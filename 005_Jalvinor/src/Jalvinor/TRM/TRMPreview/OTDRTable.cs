@@ -163,14 +163,14 @@ namespace Jalvinor.TRM.TRMPreview
                                     text = ourTraces[WL].LinkLength.InCurrentUnits.ToString("0.00");
                                     break;
                                 case 6:
-                                    text = (ourTraces[WL].LinkORL / 1000).ToString("0.00");
+                                    text = (ourTraces[WL].LinkORL / -1000.0f).ToString("0.00");
                                     // An asterisk marks the ORL when the trace's launch or receive
                                     // cable flag is false, and the loss column below uses the same
                                     // rule.
                                     if (!ourTraces[WL].LaunchCable || !ourTraces[WL].ReceiveCable) text = "* " + text;
                                     break;
                                 case 7:
-                                    text = (ourTraces[WL].LinkLoss / 1000).ToString("0.00");
+                                    text = (ourTraces[WL].LinkLoss / 1000.0f).ToString("0.00");
                                     if (!ourTraces[WL].LaunchCable || !ourTraces[WL].ReceiveCable) text = "* " + text;
                                     break;
                             }

@@ -66,7 +66,7 @@ namespace Jalvinor.TRM.TRMPreview
                     base.SizeElement(xgr);                                                              //If not, do that
                 // Only a value whose text starts with a lowercase "t" counts as true, so "true"
                 // enables it while "True" does not; the default "false" keeps saved zoom.
-                bool bPrintUnzoomed = ((Jalvinor.TRM.AppSettings.SettingsBase.GetItem("PrintUnzoomed", "false")).ToString().StartsWith("t")); //Test for the startup setting of PrintUnzoomed being true by examining the first letter of the string value of the setting.
+                bool bPrintUnzoomed = ((Jalvinor.TRM.AppSettings.SettingsBase.GetItem("PrintUnzoomed", "false")).ToString().StartsWith("t", StringComparison.OrdinalIgnoreCase)); //Test for the startup setting of PrintUnzoomed being true by examining the first letter of the string value of the setting.
                 foreach (CDrawnTrace trace in lstTracesToPrint)
                 {
                     // A trace keeps its zoom factors only when it was zoomed and printing unzoomed
@@ -145,7 +145,7 @@ namespace Jalvinor.TRM.TRMPreview
                 for (int i = 0; i < lstTracesToPrint.Count; i++)                                        //Move through the collection of traces set up to be rendered.
                 {
                     // The same setting and test as in SizeElement, read again here once per trace.
-                    bool bPrintUnzoomed = ((Jalvinor.TRM.AppSettings.SettingsBase.GetItem("PrintUnzoomed", "false")).ToString().StartsWith("t"));     //Test for the startup setting of PrintUnzoomed being true by examining the first letter of the string value of the setting.
+                    bool bPrintUnzoomed = ((Jalvinor.TRM.AppSettings.SettingsBase.GetItem("PrintUnzoomed", "false")).ToString().StartsWith("t", StringComparison.OrdinalIgnoreCase));     //Test for the startup setting of PrintUnzoomed being true by examining the first letter of the string value of the setting.
                     if (bPrintUnzoomed || !(lstTracesToPrint[i] as CTrace).Zoomed)
                     {
                         (lstTracesToPrint[i] as CTrace).HZoomFactor = 1;                                    //Set the horizontal zoom to the reference value of 1

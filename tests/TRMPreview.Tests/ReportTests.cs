@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Forms;
+using Jalvinor.CF.AutoTest.Logic;
+using Jalvinor.TRM.AppSettings;
+using Jalvinor.TRM.TRMPreview;
+using Jalvinor.Windows.Otdr;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace TRMPreview.Tests
+{
+	// TRMPreviewCtl on a shown form, driven as examples/TRMPreview drives it, over the example's job folder:
+	// Demo.job/SiteA_SiteB.rte/C1.cbl with fibres 1 (passes) and 2 (too much loss, a 1.2 dB splice).
+	public class ReportTests : IDisposable
+	{
+		readonly string msDir = Path.Combine(Path.GetTempPath(), "TRMPreviewTests", Guid.NewGuid().ToString("N"));
+		readonly Form mForm = new Form();
+		readonly TRMPreviewCtl mCtl;
+
+		public ReportTests()
+		{
+			Host.WriteSample(msDir);
+			ATStandards.LoadRules(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Rules"));
+			mCtl = Host.CreateControl();
+			mForm.Controls.Add(mCtl);
+			mForm.Show();
+		}
+
+		public void Dispose()
+		{
+			mForm.Dispose();
+			Directory.Delete(msDir, true);
+		}
+
+		Document Doc { get { return mCtl.Document; } }
+		string Cable { get { return Path.Combine(msDir, "Demo.job", "SiteA_SiteB.rte", "C1.cbl"); } }
+
+		T Find<T>(Element e) where T : Element
+		{
+			if (e is T) return (T)e;
+			foreach (Element kid in e.Children)
+			{
+				T found = Find<T>(kid);
+				if (found != null) return found;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void ReportHasAJobAndAFiberPagePerFiberAndCounts()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			List<string> rows = new List<string>();
+			foreach (DataRow row in Doc.JobDataReference.Data.Tables["Fiber"].Rows)
+				rows.Add(row["FiberNumber"] + ":" + ((List<string>)row["ContainedFileList"]).Count);
+			Assert.Equal(new[] { "1:4", "2:3" }, rows.ToArray());
+			Assert.Equal(6, Doc.Pages.Count);
+			Assert.Equal("Demo/SiteA_SiteB/C1", Doc.GetPageKey(1));
+			Assert.Equal("2", Doc.GetUserValue("FiberCount"));
+			Assert.Equal("4", Doc.GetUserValue("TraceCount"));
+		}
+
+		[Fact]
+		public void RulesMarkTheFailingFiber()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			OLTS_Table table = Find<OLTS_Table>(Doc.Pages[0]);
+			Assert.Equal("Pass", table.BaseRects["1_PF"].Text);
+			Assert.Equal("Fail", table.BaseRects["2_PF"].Text);
+			Assert.StartsWith("-", table.BaseRects["2_1310_AZ_Headroom"].Text);
+		}
+
+		List<string> Cells<T>() where T : BaseTable
+		{
+			List<string> texts = new List<string>();
+			foreach (PageElement page in Doc.Pages)
+			{
+				T table = Find<T>(page);
+				if (table != null)
+					foreach (CellItem cell in table.BaseRects.Values)
+						texts.Add(cell.Text);
+			}
+			return texts;
+		}
+
+		[Fact]
+		public void TraceAndLossTablesShowTheSameLinkLossAndOrl()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			List<string> trace = Cells<OTDRTable>(), loss = Cells<OTDRLossTable>();
+			Assert.Contains("1.45", trace);
+			Assert.Contains("35.50", trace);
+			Assert.Contains("1.45", loss);
+			Assert.Contains("35.5", loss);
+		}
+
+		[Fact]
+		public void PdfHasTheReportPages()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+			string pdf = Path.Combine(msDir, "report.pdf");
+
+			Doc.SavePDF(pdf);
+
+			PdfDocument read = PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
+			Assert.Equal(6, read.PageCount);
+			Assert.Equal(Doc.PrintBounds.Width, read.Pages[0].Width.Point);
+		}
+
+		[Fact]
+		public void PrintSendsEveryPageToTheDefaultPrinter()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			Doc.Print(new PrinterSettings());
+
+			Assert.Equal(Doc.Pages.Count - 1, Doc.CurrentPage);
+		}
+
+		[Fact]
+		public void CancelOnProgressStopsAfterTheFirstFiber()
+		{
+			using (Host.CancelProgress())
+				Host.BuildReport(Doc, Host.Files(msDir), true);
+
+			Assert.Equal(3, Doc.Pages.Count);
+		}
+
+		[Fact]
+		public void SelectingATraceShowsItsTracePage()
+		{
+			string sor = Path.Combine(Cable, "SiteA_SiteB_C1_2_1550.sor");
+
+			Host.SelectFile(Doc, sor);
+
+			Assert.Single(Doc.Pages);
+			Assert.Equal(2, Doc.CurrentTraceFiberNumber);
+			Assert.Single(Doc.Traces);
+			Assert.Equal(sor, SettingsBase.GetItem("LastPath"));
+		}
+
+		[Fact]
+		public void ButtonsPageAndZoomThroughTheReport()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+			PdfSharp.Forms.PagePreview preview = (PdfSharp.Forms.PagePreview)mCtl.Controls.Find("pagePreview", true)[0];
+			int zoom = preview.ZoomPercent;
+
+			((Button)mCtl.Controls.Find("btnNext", true)[0]).PerformClick();
+			((Button)mCtl.Controls.Find("btnNext", true)[0]).PerformClick();
+			((Button)mCtl.Controls.Find("btnPrev", true)[0]).PerformClick();
+			((Button)mCtl.Controls.Find("btnZoomPlus", true)[0]).PerformClick();
+
+			Assert.Equal(1, Doc.CurrentPage);
+			Assert.Equal(zoom + 10, preview.ZoomPercent);
+			using (Bitmap bmp = new Bitmap(preview.Width, preview.Height))
+			{
+				preview.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
+				Rectangle page = preview.VirtualPage;
+				int dark = 0;
+				for (int x = Math.Max(0, page.Left); x < Math.Min(bmp.Width, page.Right); x += 2)
+					for (int y = Math.Max(0, page.Top); y < Math.Min(bmp.Height, page.Bottom); y += 2)
+						if (bmp.GetPixel(x, y).GetBrightness() < 0.5f) dark++;
+				Assert.True(dark > 50, "page drawn: " + dark);
+			}
+		}
+
+		[Fact]
+		public void PrintUnzoomedSettingUnzoomsATrace()
+		{
+			Host.SelectFile(Doc, Path.Combine(Cable, "SiteA_SiteB_C1_1_1310.sor"));
+			CDrawnTrace trace = Doc.Traces[0].Trace;
+			trace.Zoomed = true;
+			trace.HZoomFactor = 2;
+			SettingsBase.SetItem("PrintUnzoomed", true.ToString());
+
+			Doc.SavePDF(Path.Combine(msDir, "trace.pdf"));
+
+			Assert.Equal(1, trace.HZoomFactor);
+		}
+
+		[Fact]
+		public void OpeningATraceReadsItsEventsAndLength()
+		{
+			CDrawnTrace trace = General.OpenFile(Path.Combine(Cable, "SiteA_SiteB_C1_2_1550.sor"));
+
+			Assert.Equal(4, trace.Events.Count);
+			Assert.Equal(3000, trace.LinkLength.GetInUnits(Jalvinor.CF.DistanceUnitTypes.Meters), 0);
+			Assert.Equal(1.2f, trace.Events[1].Loss, 3);
+			Assert.False(trace.IsTracePass);
+		}
+	}
+}
