@@ -103,9 +103,9 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Immunizations", "VisitDate", i);
 
-                // A new bucket is opened only when the date differs from the previous row; for
-                // dates A, A, B there are two buckets, while A, B, A throws on the second A.
-                if (sCurrentDate != sTempDate)
+                // A bucket is opened for each date not seen before, so rows of one date share a
+                // bucket whatever their order.
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -271,7 +271,7 @@ namespace DataPortal
                 if (sSys.Length > 0 && sDaisys.Length > 0)
                 {
                     VitalSignObs objObs = new VitalSignObs();
-                    objObs.codeCode = "3141-9";
+                    objObs.codeCode = "8480-6";
                     objObs.codeDisplayName = "BP - Systolic";
                     objObs.status = "completed";
                     objObs.effectiveTime = obj.effectiveTimeLow;
@@ -280,7 +280,7 @@ namespace DataPortal
                     obj.Observation.Add(objObs);
 
                     objObs = new VitalSignObs();
-                    objObs.codeCode = "3141-9";
+                    objObs.codeCode = "8462-4";
                     objObs.codeDisplayName = "BP - Diastolic";
                     objObs.status = "completed";
                     objObs.effectiveTime = obj.effectiveTimeLow;
@@ -313,7 +313,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Procedures", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -367,7 +367,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Allergies", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -457,7 +457,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Problems", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -517,7 +517,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Results", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -574,7 +574,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Diagnosis", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -624,7 +624,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Encounters", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -799,7 +799,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("Medications", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }
@@ -889,7 +889,7 @@ namespace DataPortal
             {
                 var sTempDate = pd.GetValue("AdminMedications", "VisitDate", i);
 
-                if (sCurrentDate != sTempDate)
+                if (!allItems.ContainsKey(sTempDate))
                 {
                     allItems.Add(sTempDate, new List<Dictionary<string, string>>());
                 }

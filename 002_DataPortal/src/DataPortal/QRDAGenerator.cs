@@ -53,11 +53,9 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Diagnosis", "VisitDate", i);
-        // Rows must arrive grouped by VisitDate: a new list starts only when the date differs from
-        // the previous row, so a date that reappears after a different one hits Dictionary.Add
-        // with an existing key and throws ArgumentException. For example, dates A, A, B give two
-        // keys, but A, B, A throws on the third row.
-        if (sCurrentVisitDate != sV)
+        // A list is started for each VisitDate not seen before, so rows of one date share a list
+        // whatever their order.
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -101,9 +99,7 @@ namespace DataPortal
       for (int i = 0; i < numProblems; i++)
       {
         string sV = pd.GetValue("Problems", "VisitDate", i);
-        // Same contiguity rule as the diagnosis grouping: a VisitDate that recurs after another
-        // date throws on Add.
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -172,8 +168,7 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Encounters", "VisitDate", i);
-        // Encounters must also be grouped by VisitDate, or the Add below throws on a repeated key.
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -231,8 +226,7 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Medications", "VisitDate", i);
-        // Medications must be grouped by VisitDate the same way; a recurring date throws.
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -328,8 +322,7 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Procedures", "VisitDate", i);
-        // Procedure rows must be grouped by VisitDate; a recurring date throws on Add.
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -377,7 +370,7 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Procedures", "VisitDate", i);
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -422,7 +415,7 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Procedures", "VisitDate", i);
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -527,7 +520,7 @@ namespace DataPortal
       for (int i = 0; i < iCount; i++)
       {
         string sV = pd.GetValue("Procedures", "VisitDate", i);
-        if (sCurrentVisitDate != sV)
+        if (!dCodeDate.ContainsKey(sV))
         {
           dCodeDate.Add(sV, new List<Dictionary<string, string>>());
         }
@@ -693,7 +686,8 @@ namespace DataPortal
 
       //output to file
       string file = System.Guid.NewGuid().ToString().Replace("-", "_") + "_QRDA3.xml";
-      File.WriteAllText(Path.Combine(sFolderPath, file), sXML);
+      sFilename = Path.Combine(sFolderPath, file);
+      File.WriteAllText(sFilename, sXML);
 
       return sFilename;
     }
