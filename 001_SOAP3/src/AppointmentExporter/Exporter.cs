@@ -306,7 +306,7 @@ namespace AppointmentExporter
             int nH = nHour;
             string sSuffix = " am";
 
-            if (nH > 12)
+            if (nH >= 12)
             {
                 nH = nH - 12;
                 sSuffix = " pm";
@@ -327,9 +327,9 @@ namespace AppointmentExporter
             ChangeTime dlg = new ChangeTime(nHour, nMin);
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                // The dialog returns a 12-hour value plus a PM flag. 5 PM gives 17, and a sum of
-                // 24 wraps to 0 so the DateTime constructors get an hour in 0..23.
-                nHour = dlg.Hour;
+                // The dialog returns a 12-hour value plus a PM flag; 12 counts as 0, so 12 AM
+                // gives 0, 12 PM gives 12 and 5 PM gives 17.
+                nHour = dlg.Hour % 12;
                 if (dlg.PM)       // Set to military time
                     nHour+= 12;
                 if (nHour >= 24)  // Wrap around to 0
@@ -366,9 +366,9 @@ namespace AppointmentExporter
 
             for (int i = 0; i < lAppointment.Count; i++)
             {
-                // Case-sensitive substring test on the enum name, so any category list containing
-                // "Canceled" is skipped.
-                if (lAppointment[i].Category.IndexOf(Categories.Canceled.ToString()) < 0)
+                // Substring test on the enum name in any case, as GetCategory reads categories, so
+                // any category list containing "canceled" is skipped.
+                if (lAppointment[i].Category.IndexOf(Categories.Canceled.ToString(), StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     // Get the patient name and phone
 
@@ -677,7 +677,7 @@ namespace AppointmentExporter
             sQuery += sd.CheckEncryption("Phone", "Demographics") + ", ";
             sQuery += sd.CheckEncryption("WorkPhone", "Demographics") + ", ";
             sQuery += sd.CheckEncryption("Attending", "Demographics") + ", ";
-            sQuery += "Appointments.AppointmentID, Appointments.PatientID, Appointments.ProviderID, Appointments.Description, Appointments.StartDate, Appointments.EndDate, Appointments.Category ";
+            sQuery += "Appointments.AppointmentID, Appointments.PatientID, Appointments.ProviderID, Appointments.Description, Appointments.StartDate, Appointments.EndDate, Appointments.Category, Appointments.Comments ";
             sQuery += "FROM Appointments ";
             sQuery += "LEFT OUTER JOIN Demographics ON Appointments.PatientID = Demographics.PatientID ";
             sQuery += "WHERE Appointments.StartDate>='" + dateTime.ToString() + "' " +
@@ -712,6 +712,7 @@ namespace AppointmentExporter
                 appointment.Color = GetCategoryColor(lCategories.Count > 0 ? lCategories[0] : Categories.Blocked_Time);
                 appointment.BorderColor = appointment.Color;
                 appointment.Description = dr["Description"];
+                appointment.Comments = dr["Comments"];
 
                 lResults.Add(appointment);
             }

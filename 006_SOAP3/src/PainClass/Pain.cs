@@ -434,6 +434,7 @@ namespace PainClass
 				Point pt = TranslatePoint(new Point(e.X, e.Y), true);
 				setSelection(pt);
 				Points.Add(pt);
+				pMenuLocation = e.Location;
 				foreach (RectangleF rc in areas.Keys)
 				{
 					if (rc.Contains(e.Location))
@@ -443,8 +444,8 @@ namespace PainClass
 						{
 							// For AreaEllipse the click snaps to the centre of the region. The
 							// clicked event and the menu position then use that centre.
-							pt = new Point((int)(rc.Left + (rc.Width / 2)), (int)(rc.Top + (rc.Height / 2)));
-							ptt = TranslatePoint(pt, true);
+							pMenuLocation = new Point((int)(rc.Left + (rc.Width / 2)), (int)(rc.Top + (rc.Height / 2)));
+							ptt = TranslatePoint(pMenuLocation, true);
 						}
 						// Other clicked regions are collected only once the primary area is fixed.
 						// The list keeps a leading separator, as in ", Left Hand, Neck". A name
@@ -457,7 +458,6 @@ namespace PainClass
                 // The menu is shown only after the clicked events have fired.
                 if (showContextMenu) 
                 {
-                    pMenuLocation = pt;
 					contextMenu.Show(this, pMenuLocation);
                 }
 			}

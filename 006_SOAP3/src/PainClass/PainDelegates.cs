@@ -13,6 +13,5 @@ namespace PainClass
 	public interface UpdatedDelegateInterface
 	{
 		event UpdatedDelegate updated;
-		void FireUpdatedEvent(string sArea);
 	}
 }

@@ -8,6 +8,5 @@ namespace SOAP3
     public interface UpdatedDelegateInterface
     {
         event UpdatedDelegate updated;
-        void FireUpdatedEvent();
     }
 }

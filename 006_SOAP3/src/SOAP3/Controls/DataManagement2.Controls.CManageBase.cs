@@ -121,6 +121,8 @@ namespace SOAP3.Controls
                 sDataRow = sd.GetDataRow( sSelectString );
                 DataReader dr = new DataReader( sDataRow );
                 dr.AddColumns( dt );
+                if( dt.Columns.Count == 0 )     // An empty table gives no header line: take the columns from the query
+                    new System.Data.SqlClient.SqlDataAdapter( sSelectString, sd.SqlServer ).Fill( dt );
             }
 
             dg.DataSource = dt;

@@ -16,11 +16,16 @@ namespace SOAP3.Controls
             TabControl tabControl = new TabControl();
             tabControl.Dock = DockStyle.Fill;
             TabPage tabDiagnosis = new TabPage("Diagnosis");
+            StatusStrip statusStrip = new StatusStrip();
+            ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
+            statusStrip.Items.Add(statusLabel);
             cManageBase.SD = sd;
+            cManageBase.StatusBar = statusLabel;
             cManageBase.Dock = DockStyle.Fill;
             tabDiagnosis.Controls.Add(cManageBase);
             tabControl.TabPages.Add(tabDiagnosis);
             Controls.Add(tabControl);
+            Controls.Add(statusStrip);
         }
     }
 }
