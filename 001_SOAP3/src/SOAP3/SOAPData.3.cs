@@ -393,10 +393,10 @@ namespace SOAP3
 
                     int nDatabase = Convert.ToInt32(sDatabase.Substring("ClientImages".Length));
                     // Each database covers a block of mnImageDatabaseSize patient IDs. With a size
-                    // of 1000 and database 3, nStart is 3000 and the range is 2000 to 3000.
+                    // of 1000 and database 3, nStart is 3000 and the range is 2000 to 2999.
                     // BETWEEN includes both ends.
                     int nStart = nDatabase * mnImageDatabaseSize;
-                    sTable = "SELECT ScanDate from Images WHERE PatientID BETWEEN " + (nStart - mnImageDatabaseSize) + " AND " + nStart + " ORDER BY ScanDate";
+                    sTable = "SELECT ScanDate from Images WHERE PatientID BETWEEN " + (nStart - mnImageDatabaseSize) + " AND " + (nStart - 1) + " ORDER BY ScanDate";
                     string xmlRow = GetDataRow(sTable);
                     DataReaderClass.DataReader dr = new DataReaderClass.DataReader(xmlRow);
                     // A database with no scans in its range is not listed, unless it has no backup
@@ -425,7 +425,7 @@ namespace SOAP3
         {
             int nDatabase = Convert.ToInt32(sDatabase.Substring("ClientImages".Length));
             int nStart = nDatabase * mnImageDatabaseSize;
-            string sTable = "SELECT Top 2 ScanDate from Images WHERE PatientID BETWEEN " + (nStart - mnImageDatabaseSize) + " AND " + nStart + " ORDER BY ScanDate Desc";
+            string sTable = "SELECT Top 2 ScanDate from Images WHERE PatientID BETWEEN " + (nStart - mnImageDatabaseSize) + " AND " + (nStart - 1) + " ORDER BY ScanDate Desc";
             string xmlRow = GetDataRow(sTable);
             DataReaderClass.DataReader dr = new DataReaderClass.DataReader(xmlRow);
             // The rows are sorted newest first, so the first line read is the latest scan. An
@@ -457,7 +457,7 @@ namespace SOAP3
 
                 int nDatabase = Convert.ToInt32(sFile.Substring("ClientImages".Length));
                 int nStart = nDatabase * mnImageDatabaseSize;
-                sTable = "SELECT Top 2 ScanDate from Images WHERE PatientID BETWEEN " + (nStart - mnImageDatabaseSize) + " AND " + nStart + " ORDER BY ScanDate Desc";
+                sTable = "SELECT Top 2 ScanDate from Images WHERE PatientID BETWEEN " + (nStart - mnImageDatabaseSize) + " AND " + (nStart - 1) + " ORDER BY ScanDate Desc";
                 string xmlRow = GetDataRow(sTable);
                 DataReaderClass.DataReader dr = new DataReaderClass.DataReader(xmlRow);
                 if (dr.ReadLine() != null)

@@ -100,6 +100,8 @@ namespace SOAP3
                                 SortedList<int, string> tableColumns = new SortedList<int, string>();
                                 StringReader srData = new StringReader(sData);
                                 string sLine = srData.ReadLine();
+                                if (sLine == null)
+                                    continue;
                                 string[] sItems = sLine.Split('~');
                                 int nIndex = 0, nIDIndex = -1;
                                 foreach( string sItem in sItems )

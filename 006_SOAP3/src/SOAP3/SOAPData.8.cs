@@ -128,6 +128,7 @@ namespace SOAP3
 
                 // Called after the drops and before the fill, so the adapters in da exist for the
                 // refill step.
+                bInitialized = false;
                 InitDatabase();
 
                 foreach (System.Data.DataTable dt in ds.Tables)

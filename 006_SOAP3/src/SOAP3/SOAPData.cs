@@ -414,7 +414,7 @@ namespace SOAP3
                 // If we have one, then update it and null out the plain text field
                 // as it won't be checked anymore
                 String sEncrypted = "Encrypted" + sColumn.Trim();
-                if (lTableFields[sTable].Contains(sEncrypted) && EncryptData(sType))
+                if (lTableFields[sTable].Contains(sEncrypted) && EncryptData("+" + sEncrypted + "|" + sTable.Trim() + "+"))
                 {
                     sResult += "'', " + sEncrypted + "=";
 

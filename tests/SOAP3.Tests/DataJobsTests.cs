@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SOAP3.Tests
+{
+	/// <summary>
+	/// SOAPData's data jobs on the SQL Server stand-in: files, visits, permissions, encryption, patient export, image databases.
+	/// </summary>
+	public class DataJobsTests
+	{
+		static string TempFile(string sName)
+		{
+			string sPath = Path.Combine(Path.GetTempPath(), "soap3-datajobs");
+			Directory.CreateDirectory(sPath);
+			sPath = Path.Combine(sPath, sName);
+			if (File.Exists(sPath))
+				File.Delete(sPath);
+			return sPath;
+		}
+
+		// Runs a job on a thread of its own; a message box it shows fails the test after being answered.
+		static void NoBoxes(Action action)
+		{
+			string sBox = null;
+			Db.WithDialogs<bool>(() => { action(); return true; }, f =>
+			{
+				if (f.Modal)
+				{
+					sBox = f.Text;
+					f.DialogResult = DialogResult.OK;
+				}
+			});
+			Assert.Null(sBox);
+		}
+
+		[Fact]
+		public void SaveDatabaseThenLoadDatabaseGivesTheRowsBack()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=91");
+			sd.ExecuteDataCommand("INSERT INTO Users (UserID, UserName, Password, Deleted) VALUES (91, 'wdz user', 'pw', 'False')");
+			string sFile = TempFile("all.wdz");
+
+			NoBoxes(() => Assert.True(sd.SaveDatabase(sFile)));
+			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=91");
+			// Rows of other tests in columns that CheckVersion added fail to load (the tables are made anew
+			// without them): their boxes are answered.
+			Db.WithDialogs<bool>(() => { sd.LoadDatabase(sFile); return true; }, f => { if (f.Modal) f.DialogResult = DialogResult.OK; });
+
+			Assert.Equal("wdz user", Db.Scalar(sd, "SELECT UserName FROM Users WHERE UserID=91"));
+		}
+
+		[Fact]
+		public void AVisitAddedTodayIsFoundAndIsTheLatest()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Visits WHERE PatientID=4101");
+			Assert.Equal(-1, sd.CheckVisitToday(4101, DateTime.Now));
+
+			int nVisit = sd.AddNewVisit(4101, "", DateTime.Now);
+
+			Assert.Equal(nVisit, sd.CurrentVisit);
+			Assert.Equal(nVisit, sd.CheckVisitToday(4101, DateTime.Now));
+			Assert.Equal(-1, sd.CheckVisitToday(4101, DateTime.Now.AddDays(-1)));
+			Assert.Equal(nVisit, sd.GetLatestVisit());
+		}
+
+		[Fact]
+		public void CheckPermissionsRefusesAUserWithoutThePermission()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=78");
+			sd.ExecuteDataCommand("INSERT INTO Users (UserID, UserName, Password, Deleted, Permissions) VALUES (78, 'scribe', 'pw', 'False', '" + sd.ConvertToString("SOAP_2") + "')");
+			sd.CurrentProvider = -1;
+			sd.CurrentUser = 78;
+
+			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 2));
+			Assert.False(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 3));
+			Assert.False(sd.CheckPermissions(false, SOAPData.permissiontypes.Billing, 1));
+		}
+
+		[Fact]
+		public void EncryptionOnStoresCiphertextAndReadsPlainText()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Demographics WHERE PatientID=4102");
+			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, LastName) VALUES (4102, 'A4102', 'Zed', 'Quill')");
+			try
+			{
+				NoBoxes(() => sd.CheckComponent(true));
+				// The column list read before is dropped, as after any change of it.
+				sd.ResetColumns();
+				Assert.NotEqual("Zed", Convert.ToString(Db.Scalar(sd, "SELECT FirstName FROM Demographics WHERE PatientID=4102")));
+				Assert.Contains("Zed", sd.GetDataRow(sd.BuildSelectString("FirstName", "Demographics") + " WHERE PatientID=4102"));
+
+				// A date written while encryption is on reads back.
+				var dDOB = new System.Collections.Generic.Dictionary<string, string>();
+				dDOB.Add("DOB", "03/04/1991");
+				sd.ExecuteDataCommand(sd.BuildUpdateString(dDOB, "Demographics") + " WHERE PatientID=4102");
+				DataReaderClass.DataReader dr = new DataReaderClass.DataReader(sd.GetDataRow(sd.BuildSelectString("DOB", "Demographics") + " WHERE PatientID=4102"));
+				Assert.NotNull(dr.ReadLine());
+				Assert.Equal(new DateTime(1991, 3, 4), Convert.ToDateTime(dr["DOB"]).Date);
+			}
+			finally
+			{
+				NoBoxes(() => sd.CheckComponent(false));
+				sd.ResetColumns();
+			}
+			Assert.Equal("Zed", Db.Scalar(sd, "SELECT FirstName FROM Demographics WHERE PatientID=4102"));
+		}
+
+		[Fact]
+		public void ExportPatientWithAPasswordWritesCiphertextAndTheScans()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Demographics WHERE PatientID=4104");
+			sd.ExecuteDataCommand("DELETE FROM UserNames WHERE PatientID=4104");
+			sd.ExecuteDataCommand("DELETE FROM Images WHERE PatientID=4104");
+			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, LastName) VALUES (4104, 'A4104', 'Una', 'Quill')");
+			sd.ExecuteDataCommand("INSERT INTO UserNames (PatientID, UserName, Password) VALUES (4104, 'una', 'zipkey')");
+			sd.ExecuteDataCommand("INSERT INTO Images (PatientID, ImageID, Description) VALUES (4104, 9104, 'Knee')");
+			sd.ConfirmDatabase(4104);
+			sd.ExecuteImageCommand("DELETE FROM Blobs WHERE ImageID=9104");
+			sd.ExecuteImageCommand("INSERT INTO Blobs (ImageID, IndexID, Blob) VALUES (9104, 1, 'QUJD')");
+			string sFile = TempFile("patient.zip");
+
+			Db.WithDialogs<bool>(() => { sd.ExportPatient(4104, sFile); return true; }, f =>
+			{
+				Password pass = f as Password;
+				if (pass != null)
+				{
+					pass.txtPassword.Text = "secret";
+					pass.DialogResult = DialogResult.OK;
+				}
+				else if (f.Modal)
+					f.DialogResult = DialogResult.Yes;   // "Would you like to enter a password"
+			});
+
+			var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(sFile);
+			zip.Password = "zipkey";
+			string sDemographics = new StreamReader(zip.GetInputStream(zip.GetEntry("Demographics"))).ReadToEnd();
+			Assert.DoesNotContain("Quill", sDemographics);
+			Assert.NotEmpty(Convert.FromBase64String(sDemographics));
+			Assert.NotNull(zip.GetEntry("Images"));
+			string sBlob = new StreamReader(zip.GetInputStream(zip.GetEntry("Blob9104"))).ReadToEnd();
+			Assert.NotEqual("QUJD", sBlob);
+			Assert.NotEmpty(Convert.FromBase64String(sBlob));
+			zip.Close();
+		}
+
+		[Fact]
+		public void GetLastUpdateOfAnImageDatabaseCountsOnlyItsOwnPatients()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Images WHERE PatientID BETWEEN 50 AND 100");
+			sd.ExecuteDataCommand("INSERT INTO Images (PatientID, ImageID, ScanDate, Description) VALUES (100, 9100, '01/02/2020', 'Spine')");
+
+			// Patient 100 is kept in ClientImages00003 (ConfirmDatabase: 100 / 50 + 1).
+			Assert.Equal("", sd.GetLastUpdate("ClientImages00002"));
+			Assert.Equal(new DateTime(2020, 1, 2), Convert.ToDateTime(sd.GetLastUpdate("ClientImages00003")).Date);
+		}
+		[Fact]
+		public void ExportDatabaseThenImportDatabaseGivesTheRowsBack()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=92");
+			sd.ExecuteDataCommand("INSERT INTO Users (UserID, UserName, Password, Deleted) VALUES (92, 'gz user', 'pw', 'False')");
+			string sFile = TempFile("all.gz");
+
+			NoBoxes(() => sd.ExportDatabase(sFile));
+			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=92");
+			Db.WithDialogs<bool>(() => { sd.ImportDatabase(sFile); return true; }, f => { if (f.Modal) f.DialogResult = DialogResult.OK; });
+
+			Assert.Equal("gz user", Db.Scalar(sd, "SELECT UserName FROM Users WHERE UserID=92"));
+		}
+	}
+}
