@@ -29,7 +29,7 @@ namespace AppointmentExporter.Tests
                 sd = new SOAPData();
                 sd.OpenDatabase();
                 sd.CheckVersion();
-                sd.OpenImageDatabases(false);
+                sd.OpenImageDatabases(true);
             });
             Execute("DELETE FROM Providers WHERE ProvidersID=@p0", 901);
             Execute("INSERT INTO Providers (ProvidersID, Active, Title, FirstName, Initial, LastName, Accreditation) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)", 901, true, "Dr", "Ann", "", "Lee", "DC");

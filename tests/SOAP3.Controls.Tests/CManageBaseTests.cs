@@ -17,7 +17,7 @@ namespace SOAP3.Controls.Tests
 		{
 			mSD.OpenDatabase();
 			mSD.CheckVersion();
-			mSD.OpenImageDatabases(false);
+			mSD.OpenImageDatabases(true);
 		}
 
 		public void Dispose()
