@@ -175,5 +175,39 @@ namespace SOAP3.Tests
 
 			Assert.Equal("gz user", Db.Scalar(sd, "SELECT UserName FROM Users WHERE UserID=92"));
 		}
+		[Fact]
+		public void AddNewAppointmentStoresItUnderANewID()
+		{
+			SOAPData sd = Db.Open();
+			Calendar.Appointment app = new Calendar.Appointment();
+			app.PatientID = 4105;
+			app.ProviderID = 1;
+			app.Description = "Follow-up";
+			app.Category = "Showed";
+			app.StartDate = new DateTime(2031, 5, 6, 9, 0, 0);
+			app.EndDate = app.StartDate.AddMinutes(30);
+			sd.AddNewAppointment(app, true);
+
+			Assert.True(app.AppointmentID > 0);
+			Assert.Equal("Follow-up", Db.Scalar(sd, "SELECT Description FROM Appointments WHERE AppointmentID=" + app.AppointmentID));
+		}
+
+		[Fact]
+		public void WindowPositionsAndUserVariablesAreStoredAndRestored()
+		{
+			SOAPData sd = Db.Open();
+			sd.SetUserVariable("Test Variable", 42);
+			System.Windows.Forms.Form form = new System.Windows.Forms.Form();
+			form.Text = "Position Test";
+			form.SetBounds(11, 22, 333, 244);
+			sd.StoreWindowPosition(form);
+
+			sd = Db.Open();
+			Assert.Equal(42, sd.GetUserVariable<int>("Test Variable", 0));
+			System.Windows.Forms.Form restored = new System.Windows.Forms.Form();
+			restored.Text = "Position Test";
+			sd.RestoreWindowPosition(restored);
+			Assert.Equal(new System.Drawing.Rectangle(11, 22, 333, 244), restored.Bounds);
+		}
 	}
 }
