@@ -28,18 +28,7 @@ namespace NewPatient
             txtCity = AddField("City", 4);
             txtState = AddField("State", 5);
             txtServer = AddField("Or another server", 6);
-            Button btnOK = new Button();
-            btnOK.Text = "OK";
-            btnOK.SetBounds(190, 225, 75, 25);
-            btnOK.Click += new EventHandler(btnOK_Click);
-            Button btnCancel = new Button();
-            btnCancel.Text = "Cancel";
-            btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.SetBounds(275, 225, 75, 25);
-            Controls.Add(btnOK);
-            Controls.Add(btnCancel);
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
+            DialogButtons.Add(this, 190, 225, 75, btnOK_Click);
         }
 
         TextBox AddField(string sLabel, int nRow)

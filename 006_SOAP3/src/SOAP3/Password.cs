@@ -24,17 +24,8 @@ namespace SOAP3
             txtConfirm.SetBounds(10, 40, 240, 20);
             txtConfirm.UseSystemPasswordChar = true;
             txtConfirm.Visible = bConfirm;
-            Button btnOK = new Button();
-            btnOK.Text = "OK";
-            btnOK.SetBounds(90, ClientSize.Height - 32, 75, 25);
-            btnOK.Click += new EventHandler(btnOK_Click);
-            Button btnCancel = new Button();
-            btnCancel.Text = "Cancel";
-            btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.SetBounds(175, ClientSize.Height - 32, 75, 25);
-            Controls.AddRange(new Control[] { txtPassword, txtConfirm, btnOK, btnCancel });
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
+            Controls.AddRange(new Control[] { txtPassword, txtConfirm });
+            DialogButtons.Add(this, 90, ClientSize.Height - 32, 75, btnOK_Click);
         }
 
         public string Return

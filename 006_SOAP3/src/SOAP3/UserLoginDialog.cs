@@ -32,17 +32,8 @@ namespace SOAP3
             txtName.SetBounds(95, 10, 195, 20);
             txtPassword.SetBounds(95, 40, 195, 20);
             txtPassword.UseSystemPasswordChar = true;
-            Button btnOK = new Button();
-            btnOK.Text = "OK";
-            btnOK.SetBounds(130, 75, 75, 25);
-            btnOK.Click += new EventHandler(btnOK_Click);
-            Button btnCancel = new Button();
-            btnCancel.Text = "Cancel";
-            btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.SetBounds(215, 75, 75, 25);
-            Controls.AddRange(new Control[] { lblName, txtName, lblPassword, txtPassword, btnOK, btnCancel });
-            AcceptButton = btnOK;
-            CancelButton = btnCancel;
+            Controls.AddRange(new Control[] { lblName, txtName, lblPassword, txtPassword });
+            DialogButtons.Add(this, 130, 75, 75, btnOK_Click);
         }
 
         public int ProviderID

@@ -30,17 +30,9 @@ namespace SOAP3.Controls
             lbResults.SetBounds(10, 40, 460, 240);
             lbResults.DisplayMember = "term";
             lbResults.DoubleClick += new EventHandler(btnOK_Click);
-            Button btnOK = new Button();
-            btnOK.Text = "OK";
-            btnOK.SetBounds(300, 288, 80, 25);
-            btnOK.Click += new EventHandler(btnOK_Click);
-            Button btnCancel = new Button();
-            btnCancel.Text = "Cancel";
-            btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.SetBounds(390, 288, 80, 25);
-            Controls.AddRange(new Control[] { txtSearch, btnSearch, lbResults, btnOK, btnCancel });
+            Controls.AddRange(new Control[] { txtSearch, btnSearch, lbResults });
+            DialogButtons.Add(this, 300, 288, 80, btnOK_Click);
             AcceptButton = btnSearch;
-            CancelButton = btnCancel;
         }
 
         public string Description { get { return sDescription; } }
