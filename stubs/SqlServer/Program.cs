@@ -1,5 +1,6 @@
 // Stand-in for Microsoft SQL Server Express (instance SQLEXPRESS and its SQL Browser), for running SOAP3's
-// unchanged System.Data.SqlClient code on this machine. It speaks TDS 7.4 on loopback, accepts SQL and
+// unchanged System.Data.SqlClient code on this machine. It speaks TDS 7.4 on this machine's addresses (so the
+// machine's name reaches it, as the program's audit and image databases do), accepts SQL and
 // integrated (NTLM/SPNEGO) logins without checking them, and hands the T-SQL it receives to SQLite, one
 // database file per database in the data folder, translated only as far as the program's statements need.
 // Settings: --port N / SQLSTUB_PORT (TCP, default 14330), --data DIR / SQLSTUB_DATA (default $TMPDIR/sqlserver-standin).
@@ -41,7 +42,7 @@ namespace SqlServerStandIn
 			Directory.CreateDirectory(DataDir);
 			Db.Open("master", true).Dispose();
 
-			foreach (IPAddress a in new[] { IPAddress.Loopback, IPAddress.IPv6Loopback })
+			foreach (IPAddress a in new[] { IPAddress.Any, IPAddress.IPv6Loopback })
 			{
 				try
 				{

@@ -53,6 +53,21 @@ namespace SOAP3.Tests
 		}
 
 		[Fact]
+		public void BackupDatabaseZipsTheServersBackupWhenAVisitChangedToday()
+		{
+			SOAPData sd = Db.Open();
+			sd.AddNewVisit(4106, "", DateTime.Now);
+			string sZip = Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "Backup", DateTime.Now.ToString("yyyyMMdd") + "-Backup.zip");
+			File.Delete(sZip);
+
+			NoBoxes(() => sd.BackupDatabase());
+
+			var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(sZip);
+			Assert.True(zip.GetEntry("Data.bak").Size > 0);
+			zip.Close();
+		}
+
+		[Fact]
 		public void AVisitAddedTodayIsFoundAndIsTheLatest()
 		{
 			SOAPData sd = Db.Open();
@@ -79,6 +94,46 @@ namespace SOAP3.Tests
 			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 2));
 			Assert.False(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 3));
 			Assert.False(sd.CheckPermissions(false, SOAPData.permissiontypes.Billing, 1));
+		}
+
+		[Fact]
+		public void EmergencyAccessGrantsItsLevelIsAuditedAndEndsAtLogOff()
+		{
+			// The first open of a fresh server makes the Audits database, the next one its Audit table.
+			Db.Open();
+			SOAPData sd = Db.Open();
+			sd.AuditDisabled = false;
+			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=79");
+			sd.ExecuteDataCommand("DELETE FROM EmergencyAccess WHERE UserID=79");
+			sd.ExecuteDataCommand("INSERT INTO Users (UserID, UserName, Password, Deleted, Permissions) VALUES (79, 'nurse', 'pw', 'False', '" + sd.ConvertToString("SOAP_1") + "')");
+			sd.ExecuteDataCommand("INSERT INTO EmergencyAccess (Active, UserID, GrantedAt, ValidUntil, Permissions) VALUES ('true', 79, '" +
+				DateTime.Now.AddDays(-1).ToString() + "', '" + DateTime.Now.AddDays(1).ToString() + "', '" + sd.ConvertToString("Emergency\nSOAP_3") + "')");
+			sd.CurrentProvider = -1;
+			sd.CurrentUser = 79;
+			Assert.False(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 3));
+
+			Assert.True(sd.ActivateEmergencyAccess());
+			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 3));
+			string sItem = Convert.ToString(new System.Data.SqlClient.SqlCommand("SELECT TOP 1 AuditItem FROM Audit WHERE UserID=79 ORDER BY ID Desc", sd.AuditsServer).ExecuteScalar());
+			Assert.Equal("Emergency Access available to: SOAP", sd.ConvertFromString(sItem));
+
+			sd.LogOff();
+			sd.CurrentUser = 79;
+			Assert.False(sd.CheckPermissions(false, SOAPData.permissiontypes.SOAP, 3));
+		}
+
+		[Fact]
+		public void VerifyJamesGivesTheBuiltInProviderEveryPermission()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Providers WHERE ProvidersID=77");
+			sd.ExecuteDataCommand("INSERT INTO Providers (ProvidersID, Active, FirstName, LastName, Permissions) VALUES (77, 'true', 'Alex', 'Quavotia', '')");
+
+			sd.VerifyJames();
+
+			sd.CurrentProvider = 77;
+			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.Billing, 2));
+			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.Scanning, 2));
 		}
 
 		[Fact]
@@ -204,6 +259,8 @@ namespace SOAP3.Tests
 
 			sd = Db.Open();
 			Assert.Equal(42, sd.GetUserVariable<int>("Test Variable", 0));
+			sd.SetUserVariable("InactivityInterval", sd.ConvertToString("15"));
+			Assert.Equal(15, sd.GetInactivityInterval());
 			System.Windows.Forms.Form restored = new System.Windows.Forms.Form();
 			restored.Text = "Position Test";
 			sd.RestoreWindowPosition(restored);

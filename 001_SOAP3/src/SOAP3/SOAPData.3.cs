@@ -243,6 +243,14 @@ namespace SOAP3
         // backup database
         public void BackupDatabase()
         {
+            // The same folder as the image backups (OpenImageDatabases); the zip is named by today's date.
+            string sBackupLocation = Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "Backup");
+            sBackupLocation = GetUserVariable<string>("BackupLoacation", sBackupLocation);
+            if (!Directory.Exists(sBackupLocation))
+            {
+                Directory.CreateDirectory(sBackupLocation);
+            }
+            BackupDatabase(Path.Combine(sBackupLocation, DateTime.Now.ToString("yyyyMMdd") + "-Backup.zip"));
         }
 
         // backup database
@@ -585,6 +593,8 @@ namespace SOAP3
 
             // v1.3.495
             InitQuestionnairs();
+
+            InitAudits();
 
             // not sure about this
             AuditDisabled = true;
