@@ -7,6 +7,9 @@ using DataPortal;
 using SOAP3;
 using Xunit;
 
+// The classes share the SQL stand-in's ClientData and the integrated-login library, so they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DataPortal.Tests
 {
     public class QrdaTests : IDisposable

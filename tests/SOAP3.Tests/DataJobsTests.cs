@@ -129,11 +129,19 @@ namespace SOAP3.Tests
 			sd.ExecuteDataCommand("DELETE FROM Providers WHERE ProvidersID=77");
 			sd.ExecuteDataCommand("INSERT INTO Providers (ProvidersID, Active, FirstName, LastName, Permissions) VALUES (77, 'true', 'Alex', 'Quavotia', '')");
 
-			sd.VerifyJames();
+			try
+			{
+				sd.VerifyJames();
 
-			sd.CurrentProvider = 77;
-			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.Billing, 2));
-			Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.Scanning, 2));
+				sd.CurrentProvider = 77;
+				Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.Billing, 2));
+				Assert.True(sd.CheckPermissions(false, SOAPData.permissiontypes.Scanning, 2));
+			}
+			finally
+			{
+				// A provider holding Permissions_2 ends the open administration of a new practice that the other tests use.
+				sd.ExecuteDataCommand("DELETE FROM Providers WHERE ProvidersID=77");
+			}
 		}
 
 		[Fact]
@@ -175,7 +183,7 @@ namespace SOAP3.Tests
 			sd.ExecuteDataCommand("DELETE FROM Images WHERE PatientID=4104");
 			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, LastName) VALUES (4104, 'A4104', 'Una', 'Quill')");
 			sd.ExecuteDataCommand("INSERT INTO UserNames (PatientID, UserName, Password) VALUES (4104, 'una', 'zipkey')");
-			sd.ExecuteDataCommand("INSERT INTO Images (PatientID, ImageID, Description) VALUES (4104, 9104, 'Knee')");
+			sd.ExecuteDataCommand("INSERT INTO Images (PatientID, ImageID, ScanDate, Description) VALUES (4104, 9104, '01/02/2020', 'Knee')");
 			sd.ConfirmDatabase(4104);
 			sd.ExecuteImageCommand("DELETE FROM Blobs WHERE ImageID=9104");
 			sd.ExecuteImageCommand("INSERT INTO Blobs (ImageID, IndexID, Blob) VALUES (9104, 1, 'QUJD')");
@@ -216,12 +224,90 @@ namespace SOAP3.Tests
 			Assert.Equal("", sd.GetLastUpdate("ClientImages00002"));
 			Assert.Equal(new DateTime(2020, 1, 2), Convert.ToDateTime(sd.GetLastUpdate("ClientImages00003")).Date);
 		}
+		// Patient 4150's images live in ClientImages00084 (4150 / 50 + 1).
+		static SOAPData WithScan(int nPatientID, int nImageID)
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Images WHERE PatientID=" + nPatientID);
+			sd.ExecuteDataCommand("INSERT INTO Images (PatientID, ImageID, ScanDate, Description) VALUES (" + nPatientID + ", " + nImageID + ", '" + DateTime.Now.ToString() + "', 'Scan')");
+			sd.ConfirmDatabase(nPatientID);
+			sd.ExecuteImageCommand("DELETE FROM Blobs WHERE ImageID=" + nImageID);
+			sd.ExecuteImageCommand("INSERT INTO Blobs (ImageID, IndexID, Blob) VALUES (" + nImageID + ", 2, 'REVG')");
+			sd.ExecuteImageCommand("INSERT INTO Blobs (ImageID, IndexID, Blob) VALUES (" + nImageID + ", 1, 'QUJD')");
+			return sd;
+		}
+
+		[Fact]
+		public void RetrieveBlobJoinsTheChunksAndRemovePatientDeletesThem()
+		{
+			SOAPData sd = WithScan(4150, 9150);
+			sd.ExecuteDataCommand("DELETE FROM Demographics WHERE PatientID=4150");
+			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, LastName) VALUES (4150, 'A4150', 'Ida', 'Quill')");
+			Assert.Contains("ClientImages00084", sd.ImageDatabases);
+
+			Assert.Equal("QUJDREVG", sd.RetrieveBlob("4150", "9150"));
+
+			sd.RemovePatient("4150");
+			Assert.Equal("", sd.RetrieveBlob("4150", "9150"));
+			Assert.Null(Db.Scalar(sd, "SELECT FirstName FROM Demographics WHERE PatientID=4150"));
+			Assert.Null(Db.Scalar(sd, "SELECT ImageID FROM Images WHERE PatientID=4150"));
+		}
+
+		[Fact]
+		public void SaveImageDatabaseThenLoadImageDatabaseGivesTheBlobsBack()
+		{
+			SOAPData sd = WithScan(4151, 9151);
+			string sFile = TempFile("images.wdi");
+			string sFolder = Path.Combine(Path.GetDirectoryName(sFile), "images");
+			if (Directory.Exists(sFolder))
+				Directory.Delete(sFolder, true);
+
+			NoBoxes(() => sd.SaveImageDatabase(sFile));
+			sd.ExecuteImageCommand("DELETE FROM Blobs WHERE ImageID=9151");
+			NoBoxes(() => sd.LoadImageDatabase(Path.Combine(sFolder, "ClientImages00084.zip")));
+
+			Assert.Equal("QUJDREVG", sd.RetrieveBlob("4151", "9151"));
+		}
+
+		[Fact]
+		public void ExportImageDatabaseAndTheImageBackupZipTheServersBackup()
+		{
+			SOAPData sd = WithScan(4152, 9152);
+			string sFolder = Path.Combine(Path.GetTempPath(), "soap3-datajobs", "export");
+			NoBoxes(() => sd.ExportImageDatabase(sFolder, new System.Collections.Generic.List<string> { "ClientImages00084" }));
+			var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(sFolder, "ClientImages00084.zip"));
+			Assert.True(zip.GetEntry("ClientImages00084.bak").Size > 0);
+			zip.Close();
+
+			// A database with no backup yet is backed up at the next open, once the user agrees.
+			string sBackup = Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "Backup");
+			foreach (string sOld in Directory.GetFiles(sBackup, "2*ClientImages00084-Scans.zip"))
+				File.Delete(sOld);
+			string sAsked = null;
+			Db.WithDialogs<bool>(() => sd.OpenImageDatabases(false), f =>
+			{
+				if (f.Modal)
+				{
+					sAsked = f.Text;
+					f.DialogResult = DialogResult.Yes;
+				}
+			});
+			Assert.Equal("Backup needed", sAsked);
+			zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(sBackup, DateTime.Now.ToString("yyyyMMdd") + "ClientImages00084-Scans.zip"));
+			Assert.True(zip.GetEntry("ClientImages00084.bak").Size > 0);
+			zip.Close();
+		}
+
 		[Fact]
 		public void ExportDatabaseThenImportDatabaseGivesTheRowsBack()
 		{
 			SOAPData sd = Db.Open();
 			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=92");
 			sd.ExecuteDataCommand("INSERT INTO Users (UserID, UserName, Password, Deleted) VALUES (92, 'gz user', 'pw', 'False')");
+			// A code table that only an import creates, under the name its CREATE TABLE gives it.
+			sd.ExecuteDataCommand("IF NOT EXISTS (SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'Crossmap') CREATE TABLE Crossmap (IDi int IDENTITY(1,1), id varchar(40) NOT NULL, mapTarget varchar(8), PRIMARY KEY (IDi))");
+			sd.ExecuteDataCommand("DELETE FROM Crossmap WHERE id='gz map'");
+			sd.ExecuteDataCommand("INSERT INTO Crossmap (id, mapTarget) VALUES ('gz map', '339.0')");
 			string sFile = TempFile("all.gz");
 
 			NoBoxes(() => sd.ExportDatabase(sFile));
@@ -229,6 +315,7 @@ namespace SOAP3.Tests
 			Db.WithDialogs<bool>(() => { sd.ImportDatabase(sFile); return true; }, f => { if (f.Modal) f.DialogResult = DialogResult.OK; });
 
 			Assert.Equal("gz user", Db.Scalar(sd, "SELECT UserName FROM Users WHERE UserID=92"));
+			Assert.Equal("339.0", Db.Scalar(sd, "SELECT mapTarget FROM Crossmap WHERE id='gz map'"));
 		}
 		[Fact]
 		public void AddNewAppointmentStoresItUnderANewID()

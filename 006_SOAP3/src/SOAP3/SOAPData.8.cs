@@ -158,6 +158,7 @@ namespace SOAP3
                                         sqlcmdLOINC.ExecuteNonQuery();
                                         break;
                                     case "CrossMap":
+                                    case "Crossmap":
                                         sql = "CREATE TABLE Crossmap(IDi int IDENTITY(1,1), id varchar(40) NOT NULL, effectiveTime varchar(8), active varchar(1), moduleId varchar(20), refsetId varchar(20), referencedComponentId varchar(20), mapGroup varchar(1), mapPriority varchar(1), mapRule varchar(1), mapAdvice varchar(1), mapTarget varchar(8), correlationId varchar(20), PRIMARY KEY (IDi))";
                                         System.Data.SqlClient.SqlCommand sqlcmdCrossmap = new System.Data.SqlClient.SqlCommand(sql, dcServer);
                                         sqlcmdCrossmap.ExecuteNonQuery();
