@@ -68,6 +68,21 @@ namespace SOAP3.Tests
 		}
 
 		[Fact]
+		public void LoadDatabaseOfALegacyXmlFileGivesARowWithoutAnIDTheNextOne()
+		{
+			SOAPData sd = Db.Open();
+			string sFile = TempFile("legacy.xml");
+			File.WriteAllText(sFile, "<NewDataSet><Version><VersionNum>1.0.0.0</VersionNum></Version>" +
+				"<Providers><ProvidersID>5</ProvidersID><FirstName>Old</FirstName><LastName>One</LastName></Providers>" +
+				"<Providers><FirstName>Old</FirstName><LastName>Two</LastName></Providers></NewDataSet>");
+
+			NoBoxes(() => sd.LoadDatabase(sFile));
+
+			Assert.Equal(5, Convert.ToInt32(Db.Scalar(sd, "SELECT ProvidersID FROM Providers WHERE LastName='One'")));
+			Assert.Equal(6, Convert.ToInt32(Db.Scalar(sd, "SELECT ProvidersID FROM Providers WHERE LastName='Two'")));
+		}
+
+		[Fact]
 		public void AVisitAddedTodayIsFoundAndIsTheLatest()
 		{
 			SOAPData sd = Db.Open();
@@ -80,6 +95,39 @@ namespace SOAP3.Tests
 			Assert.Equal(nVisit, sd.CheckVisitToday(4101, DateTime.Now));
 			Assert.Equal(-1, sd.CheckVisitToday(4101, DateTime.Now.AddDays(-1)));
 			Assert.Equal(nVisit, sd.GetLatestVisit());
+		}
+
+		[Fact]
+		public void PatientProviderAndAccountHeaderDataAreLoadedForTheVisit()
+		{
+			SOAPData sd = Db.Open();
+			sd.ExecuteDataCommand("DELETE FROM Providers WHERE ProvidersID=76");
+			sd.ExecuteDataCommand("DELETE FROM Demographics WHERE PatientID=4160");
+			sd.ExecuteDataCommand("DELETE FROM Visits WHERE PatientID=4160");
+			sd.ExecuteDataCommand("INSERT INTO Providers (ProvidersID, Active, Title, FirstName, LastName) VALUES (76, 'true', 'Dr', 'Ann', 'Lee')");
+			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, Initial, LastName, DOB, Attending, DateOfAccident) VALUES (4160, 'A4160', 'Eve', 'K', 'Quill', '02/03/1980', '76', '01/01/2020')");
+			int nVisit = sd.AddNewVisit(4160, "", new DateTime(2026, 5, 6, 14, 30, 0));
+			sd.ExecuteDataCommand("UPDATE Visits SET SignedDate='05/07/2026 09:15', DateOfIllness='04/30/2026' WHERE VisitID=" + nVisit);
+			sd.CurrentProvider = 76;
+
+			var data = new System.Collections.Generic.Dictionary<string, string>();
+			sd.LoadPatientData(data, 4160);
+			sd.LoadProviderData(data, 4160, nVisit);
+			Assert.Equal("Eve K Quill ", data["PatientName"]);
+			Assert.Equal(new DateTime(1980, 2, 3).ToShortDateString(), data["DOB"]);
+			Assert.Equal("Dr. Ann Lee", data["PCP"].Trim());
+			Assert.Equal(new DateTime(2026, 5, 6).ToShortDateString() + " at 02:30 PM", data["Date"]);
+			Assert.Equal("Ann Lee", data["Provider"].Trim());
+			Assert.Equal("09:15 AM", data["SignedTime"]);
+
+			// The visit's date of illness comes before the patient's date of accident.
+			var ds = new System.Data.DataSet();
+			sd.LoadAccountHeader(ds.Tables, 4160, nVisit, 2);
+			System.Data.DataRow header = ds.Tables["AccountHeader"].Rows[0];
+			Assert.Equal("A4160", header["Account"]);
+			Assert.Equal(new DateTime(2026, 4, 30).ToShortDateString(), header["AccidentDate"]);
+			Assert.Equal("2", header["Page"]);
+			sd.ExecuteDataCommand("DELETE FROM Providers WHERE ProvidersID=76");
 		}
 
 		[Fact]

@@ -413,14 +413,14 @@ namespace SOAP3
         {
             try
             {
-                string sSQL = "SELECT " + sKey + " FROM " + sTable;
+                string sSQL = "SELECT ID, " + sKey + " FROM " + sTable;
                 string sData = GetDataRow(sSQL);
                 DataReader rd = new DataReader(sData);
                 while (rd.ReadLine() != null)
                 {
                     if (rd[sKey].Length == 0)
                     {
-                        ExecuteDataCommand("UPDATE " + sTable + " SET " + sKey + "=" + GetNextID(sKey, sTable).ToString());
+                        ExecuteDataCommand("UPDATE " + sTable + " SET " + sKey + "=" + GetNextID(sKey, sTable).ToString() + " WHERE ID=" + rd["ID"]);
                     }
                 }
             }
