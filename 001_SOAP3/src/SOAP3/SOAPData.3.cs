@@ -18,16 +18,7 @@ namespace SOAP3
         {
             bool bOpen = false;
             string sTable = string.Empty;
-            // The default is a "Backup" folder beside the per-user app data folder. A saved user
-            // variable replaces it, under the key spelled as it stands here.
-            string sBackupLocation = Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "Backup");
-            sBackupLocation = GetUserVariable<string>("BackupLoacation", sBackupLocation);
-            // The folder has to exist before CheckImageBackup lists files in it, or
-            // Directory.GetFiles throws.
-            if (!Directory.Exists(sBackupLocation))
-            {
-                Directory.CreateDirectory(sBackupLocation);
-            }
+            string sBackupLocation = GetBackupLocation();
 
             // open master
             ImageDatabaseOpen = GetConnection(ref dcSqlServerMaster, new string[] { "localhost" }, "");
@@ -240,17 +231,27 @@ namespace SOAP3
             return bOpen;
         }
 
-        // backup database
-        public void BackupDatabase()
+        // backup folder of the database and image backups
+        private string GetBackupLocation()
         {
-            // The same folder as the image backups (OpenImageDatabases); the zip is named by today's date.
+            // The default is a "Backup" folder beside the per-user app data folder. A saved user
+            // variable replaces it, under the key spelled as it stands here.
             string sBackupLocation = Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), "Backup");
             sBackupLocation = GetUserVariable<string>("BackupLoacation", sBackupLocation);
+            // The folder has to exist before the backups list files in it, or
+            // Directory.GetFiles throws.
             if (!Directory.Exists(sBackupLocation))
             {
                 Directory.CreateDirectory(sBackupLocation);
             }
-            BackupDatabase(Path.Combine(sBackupLocation, DateTime.Now.ToString("yyyyMMdd") + "-Backup.zip"));
+            return sBackupLocation;
+        }
+
+        // backup database
+        public void BackupDatabase()
+        {
+            // The zip is named by today's date.
+            BackupDatabase(Path.Combine(GetBackupLocation(), DateTime.Now.ToString("yyyyMMdd") + "-Backup.zip"));
         }
 
         // backup database
