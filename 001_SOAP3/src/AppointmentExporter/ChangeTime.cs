@@ -12,8 +12,6 @@ namespace AppointmentExporter
         private NumericUpDown nudHour;
         private NumericUpDown nudMin;
         private ComboBox cboAmPm;
-        private Button btnOK;
-        private Button btnCancel;
 
         public ChangeTime(int hour24, int min)
         {
@@ -47,8 +45,6 @@ namespace AppointmentExporter
             this.nudHour = new NumericUpDown();
             this.nudMin = new NumericUpDown();
             this.cboAmPm = new ComboBox();
-            this.btnOK = new Button();
-            this.btnCancel = new Button();
 
             this.nudHour.Name = "nudHour";
             this.nudHour.Minimum = 1;
@@ -68,20 +64,9 @@ namespace AppointmentExporter
             this.cboAmPm.Location = new Point(114, 12);
             this.cboAmPm.Size = new Size(50, 21);
 
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Text = "OK";
-            this.btnOK.DialogResult = DialogResult.OK;
-            this.btnOK.Location = new Point(12, 45);
-
-            this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Text = "Cancel";
-            this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new Point(93, 45);
-
-            this.AcceptButton = this.btnOK;
-            this.CancelButton = this.btnCancel;
             this.ClientSize = new Size(180, 80);
-            this.Controls.AddRange(new Control[] { this.nudHour, this.nudMin, this.cboAmPm, this.btnOK, this.btnCancel });
+            this.Controls.AddRange(new Control[] { this.nudHour, this.nudMin, this.cboAmPm });
+            SOAP3.DialogButtons.Add(this, 12, 45, 75, delegate { this.DialogResult = DialogResult.OK; });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

@@ -18,8 +18,6 @@ namespace AppointmentExporter
         private TextBox txtMessage;
         private CheckBox chkFirstNameOnly;
         private CheckBox chkUseSecure;
-        private Button btnOK;
-        private Button btnCancel;
 
         public eMailTemplate()
         {
@@ -120,22 +118,9 @@ namespace AppointmentExporter
             this.chkUseSecure.Location = new Point(240, 244);
             this.chkUseSecure.Size = new Size(120, 17);
 
-            this.btnOK = new Button();
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Text = "OK";
-            this.btnOK.DialogResult = DialogResult.OK;
-            this.btnOK.Location = new Point(219, 272);
-
-            this.btnCancel = new Button();
-            this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Text = "Cancel";
-            this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new Point(300, 272);
-
-            this.AcceptButton = this.btnOK;
-            this.CancelButton = this.btnCancel;
             this.ClientSize = new Size(387, 307);
-            this.Controls.AddRange(new Control[] { lblHint, this.chkFirstNameOnly, this.chkUseSecure, this.btnOK, this.btnCancel });
+            this.Controls.AddRange(new Control[] { lblHint, this.chkFirstNameOnly, this.chkUseSecure });
+            SOAP3.DialogButtons.Add(this, 219, 272, 75, delegate { this.DialogResult = DialogResult.OK; });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
