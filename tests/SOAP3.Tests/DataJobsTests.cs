@@ -41,15 +41,17 @@ namespace SOAP3.Tests
 			SOAPData sd = Db.Open();
 			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=91");
 			sd.ExecuteDataCommand("INSERT INTO Users (UserID, UserName, Password, Deleted) VALUES (91, 'wdz user', 'pw', 'False')");
+			// Deleted is a column that only CheckVersion adds.
+			sd.ExecuteDataCommand("DELETE FROM Diagnosis WHERE DiagnosisID=91");
+			sd.ExecuteDataCommand("INSERT INTO Diagnosis (DiagnosisID, ICD10, Deleted) VALUES (91, 'M54.5', 'True')");
 			string sFile = TempFile("all.wdz");
 
 			NoBoxes(() => Assert.True(sd.SaveDatabase(sFile)));
 			sd.ExecuteDataCommand("DELETE FROM Users WHERE UserID=91");
-			// Rows of other tests in columns that CheckVersion added fail to load (the tables are made anew
-			// without them): their boxes are answered.
-			Db.WithDialogs<bool>(() => { sd.LoadDatabase(sFile); return true; }, f => { if (f.Modal) f.DialogResult = DialogResult.OK; });
+			NoBoxes(() => sd.LoadDatabase(sFile));
 
 			Assert.Equal("wdz user", Db.Scalar(sd, "SELECT UserName FROM Users WHERE UserID=91"));
+			Assert.Equal(true, Db.Scalar(sd, "SELECT Deleted FROM Diagnosis WHERE DiagnosisID=91"));
 		}
 
 		[Fact]
@@ -195,14 +197,23 @@ namespace SOAP3.Tests
 		[Fact]
 		public void EncryptionOnStoresCiphertextAndReadsPlainText()
 		{
+			// An image database that is there at the start gives the type of the Blob column.
+			Db.Open().ConfirmDatabase(4102);
 			SOAPData sd = Db.Open();
 			sd.ExecuteDataCommand("DELETE FROM Demographics WHERE PatientID=4102");
 			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, LastName) VALUES (4102, 'A4102', 'Zed', 'Quill')");
+			// A scan in an image database made during the session, as when the image ranges fill.
+			int nPatientID = 20000;
+			while (sd.ImageDatabases.Contains("ClientImages" + (nPatientID / 50 + 1).ToString("00000")))
+				nPatientID += 50;
+			sd.ConfirmDatabase(nPatientID);
+			sd.ExecuteImageCommand("INSERT INTO Blobs (ImageID, IndexID, Blob) VALUES (9160, 1, 'QW5rbGUg')");
 			try
 			{
 				NoBoxes(() => sd.CheckComponent(true));
 				// The column list read before is dropped, as after any change of it.
 				sd.ResetColumns();
+				Assert.Equal("QW5rbGUg", sd.RetrieveBlob(nPatientID.ToString(), "9160"));
 				Assert.NotEqual("Zed", Convert.ToString(Db.Scalar(sd, "SELECT FirstName FROM Demographics WHERE PatientID=4102")));
 				Assert.Contains("Zed", sd.GetDataRow(sd.BuildSelectString("FirstName", "Demographics") + " WHERE PatientID=4102"));
 
@@ -341,6 +352,7 @@ namespace SOAP3.Tests
 				}
 			});
 			Assert.Equal("Backup needed", sAsked);
+			Assert.Single(sd.ImageDatabases, "ClientImages00084");
 			zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(sBackup, DateTime.Now.ToString("yyyyMMdd") + "ClientImages00084-Scans.zip"));
 			Assert.True(zip.GetEntry("ClientImages00084.bak").Size > 0);
 			zip.Close();
@@ -356,6 +368,8 @@ namespace SOAP3.Tests
 			sd.ExecuteDataCommand("IF NOT EXISTS (SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'Crossmap') CREATE TABLE Crossmap (IDi int IDENTITY(1,1), id varchar(40) NOT NULL, mapTarget varchar(8), PRIMARY KEY (IDi))");
 			sd.ExecuteDataCommand("DELETE FROM Crossmap WHERE id='gz map'");
 			sd.ExecuteDataCommand("INSERT INTO Crossmap (id, mapTarget) VALUES ('gz map', '339.0')");
+			sd.ExecuteDataCommand("DELETE FROM Diagnosis WHERE DiagnosisID=92");
+			sd.ExecuteDataCommand("INSERT INTO Diagnosis (DiagnosisID, ICD10, Deleted) VALUES (92, 'M54.5', 'True')");
 			string sFile = TempFile("all.gz");
 
 			NoBoxes(() => sd.ExportDatabase(sFile));
@@ -364,6 +378,7 @@ namespace SOAP3.Tests
 
 			Assert.Equal("gz user", Db.Scalar(sd, "SELECT UserName FROM Users WHERE UserID=92"));
 			Assert.Equal("339.0", Db.Scalar(sd, "SELECT mapTarget FROM Crossmap WHERE id='gz map'"));
+			Assert.Equal(true, Db.Scalar(sd, "SELECT Deleted FROM Diagnosis WHERE DiagnosisID=92"));
 		}
 		[Fact]
 		public void AddNewAppointmentStoresItUnderANewID()

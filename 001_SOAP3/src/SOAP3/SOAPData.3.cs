@@ -77,7 +77,8 @@ namespace SOAP3
                                     }
                                     // Only databases that got this far are checked for backup
                                     // below.
-                                    lImageDatabases.Add(sDatabase);
+                                    if (!lImageDatabases.Contains(sDatabase))
+                                        lImageDatabases.Add(sDatabase);
                                 }
                                 catch { }
                             }

@@ -800,6 +800,10 @@ namespace SOAP3
                         da.UpdateCommand = builder.GetUpdateCommand();
                         da.DeleteCommand = builder.GetDeleteCommand();
                         da.AcceptChangesDuringUpdate = true;
+
+                        // The new database gets its key and certificate as the ones opened at the start.
+                        CheckCertificate(true);
+                        SelectImageCertificate();
                     }
                 }
                 catch

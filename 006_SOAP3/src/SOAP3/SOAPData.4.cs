@@ -95,6 +95,9 @@ namespace SOAP3
                                     }
                                 }
                                 string sData = sbJson.ToString();
+                                // SaveDatabase wrote GetDataRow's text, which ends in its "<SHA>...</SHA>" check: no row.
+                                if (sData.EndsWith("</SHA>"))
+                                    sData = sData.Substring(0, sData.LastIndexOf("<SHA>"));
                                 Dictionary<string, string> tableValues = new Dictionary<string, string>();
                                 Dictionary<string, string> tableTypes = new Dictionary<string, string>();
                                 SortedList<int, string> tableColumns = new SortedList<int, string>();
@@ -345,8 +348,20 @@ namespace SOAP3
             }
             bInitialized = false;
             InitDatabase();
+            AddVersionColumns();
             SelectCertificate();
             SelectImageCertificate();
+        }
+
+        // Tables made anew get the columns that only CheckVersion adds before rows go in: the field
+        // lists are read before and after it, and the adapters are built again to write them.
+        private void AddVersionColumns()
+        {
+            LoadTableFields();
+            CheckVersion();
+            LoadTableFields();
+            bInitialized = false;
+            InitDatabase();
         }
 
         public void ClearTable(string sTable)

@@ -130,6 +130,7 @@ namespace SOAP3
                 // refill step.
                 bInitialized = false;
                 InitDatabase();
+                AddVersionColumns();
 
                 foreach (System.Data.DataTable dt in ds.Tables)
                 {
