@@ -217,6 +217,7 @@ namespace AppointmentExporter.Tests
             if (Directory.Exists(sMailDir))
                 foreach (string sFile in Directory.GetFiles(sMailDir))
                     File.Delete(sFile);
+            Execute("DELETE FROM UserVariables WHERE Parameter=@p0", "eMail Secure");
 
             OnUiThread(() =>
             {
@@ -230,6 +231,7 @@ namespace AppointmentExporter.Tests
                     dlg.Subject = "Your visit";
                     dlg.Message = "Dear {0}, see you on {1} at {3}.";
                     dlg.FirstNameOnly = false;
+                    dlg.UseSecure = true;
                 });
                 Click(exp, "btneMailTemplate");
                 ((CheckBox)exp.Controls["chkeMailReminders"]).Checked = true;
@@ -253,6 +255,7 @@ namespace AppointmentExporter.Tests
             sd.LoadUserVariables();
             Assert.Equal("127.0.0.1", sd.GetUserVariable<string>("eMail Server", ""));
             Assert.Equal("Your visit", sd.GetUserVariable<string>("eMail Subject", ""));
+            Assert.True(sd.GetUserVariable<bool>("eMail Secure", false));
         }
     }
 }

@@ -865,6 +865,7 @@ namespace AppointmentExporter
                 sd.SetUserVariable(string.Empty, "eMail AuthUser", dlg.AuthUser, true);
                 sd.SetUserVariable(string.Empty, "eMail AuthPassword", dlg.AuthPassword, true);
                 sd.SetUserVariable(string.Empty, "eMail FirstNameOnly", dlg.FirstNameOnly.ToString(), true);
+                sd.SetUserVariable(string.Empty, "eMail Secure", dlg.UseSecure.ToString(), true);
 
                 sSubject = dlg.Subject;
                 sSMTP = dlg.SMTP;
@@ -873,6 +874,7 @@ namespace AppointmentExporter
                 sAuthUser = dlg.AuthUser;
                 sAuthPassword = dlg.AuthPassword;
                 bFirstNameOnly = dlg.FirstNameOnly;
+                bUseSecure = dlg.UseSecure;
             }
         }
 

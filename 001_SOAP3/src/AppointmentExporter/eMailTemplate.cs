@@ -77,7 +77,7 @@ namespace AppointmentExporter
             Label label = new Label();
             label.Text = sLabel;
             label.Location = new Point(12, nTop + 3);
-            label.Size = new Size(100, 13);
+            label.Size = new Size(100, 17);
 
             TextBox txt = new TextBox();
             txt.Name = sName;
@@ -104,7 +104,7 @@ namespace AppointmentExporter
             Label lblHint = new Label();
             lblHint.Text = "{0} name, {1} date, {2} provider, {3} time";
             lblHint.Location = new Point(115, 226);
-            lblHint.Size = new Size(260, 13);
+            lblHint.Size = new Size(260, 17);
 
             this.chkFirstNameOnly = new CheckBox();
             this.chkFirstNameOnly.Name = "chkFirstNameOnly";
