@@ -929,6 +929,14 @@ namespace SqlServerStandIn
 				Done(0, -1);
 				return;
 			}
+			if ((m = Regex.Match(s, @"^DROP\s+DATABASE\s+(\S+)$", RegexOptions.IgnoreCase)).Success)
+			{
+				string sName = Name(m.Groups[1].Value), sPath = Db.PathOf(sName);
+				if (sPath == null) throw new SqlError(3701, "Cannot drop the database '" + sName + "', because it does not exist or you do not have permission.");
+				foreach (string sFile in new[] { sPath, sPath + "-wal", sPath + "-shm" }) File.Delete(sFile);
+				Done(0, -1);
+				return;
+			}
 			if ((m = Regex.Match(s, @"^BACKUP\s+DATABASE\s+(\S+)\s+TO\s+DISK\s*=\s*N?'((?:[^']|'')*)'", RegexOptions.IgnoreCase)).Success)
 			{
 				string sName = Name(m.Groups[1].Value).Replace("]]", "]"), sFile = m.Groups[2].Value.Replace("''", "'");

@@ -197,23 +197,22 @@ namespace SOAP3.Tests
 		[Fact]
 		public void EncryptionOnStoresCiphertextAndReadsPlainText()
 		{
-			// An image database that is there at the start gives the type of the Blob column.
-			Db.Open().ConfirmDatabase(4102);
+			// No image database at the start: the first scan makes one during the session.
 			SOAPData sd = Db.Open();
+			foreach (string sImages in sd.ImageDatabases)
+				Db.Scalar(sd, "DROP DATABASE " + sImages);
+			System.Data.SqlClient.SqlConnection.ClearAllPools();
+			sd = Db.Open();
 			sd.ExecuteDataCommand("DELETE FROM Demographics WHERE PatientID=4102");
 			sd.ExecuteDataCommand("INSERT INTO Demographics (PatientID, AccountID, FirstName, LastName) VALUES (4102, 'A4102', 'Zed', 'Quill')");
-			// A scan in an image database made during the session, as when the image ranges fill.
-			int nPatientID = 20000;
-			while (sd.ImageDatabases.Contains("ClientImages" + (nPatientID / 50 + 1).ToString("00000")))
-				nPatientID += 50;
-			sd.ConfirmDatabase(nPatientID);
+			sd.ConfirmDatabase(4102);
 			sd.ExecuteImageCommand("INSERT INTO Blobs (ImageID, IndexID, Blob) VALUES (9160, 1, 'QW5rbGUg')");
 			try
 			{
 				NoBoxes(() => sd.CheckComponent(true));
 				// The column list read before is dropped, as after any change of it.
 				sd.ResetColumns();
-				Assert.Equal("QW5rbGUg", sd.RetrieveBlob(nPatientID.ToString(), "9160"));
+				Assert.Equal("QW5rbGUg", sd.RetrieveBlob("4102", "9160"));
 				Assert.NotEqual("Zed", Convert.ToString(Db.Scalar(sd, "SELECT FirstName FROM Demographics WHERE PatientID=4102")));
 				Assert.Contains("Zed", sd.GetDataRow(sd.BuildSelectString("FirstName", "Demographics") + " WHERE PatientID=4102"));
 
@@ -231,6 +230,7 @@ namespace SOAP3.Tests
 				sd.ResetColumns();
 			}
 			Assert.Equal("Zed", Db.Scalar(sd, "SELECT FirstName FROM Demographics WHERE PatientID=4102"));
+			Assert.Equal("QW5rbGUg", sd.RetrieveBlob("4102", "9160"));
 		}
 
 		[Fact]

@@ -110,62 +110,65 @@ namespace SOAP3
                 }
             }
 
-            // get a list of fields for each table
+            // get a list of fields for each table of the last image database
             if (bOpen && sTable.Length > 0 && SqlServerImages != null)
-            {
-                for (int nCount = 0; nCount++ < 2; )
-                {
-                    try
-                    {
-                        string sSQL = "SELECT name FROM dbo.sysobjects WHERE xtype = 'U' ";
-                        // sTable holds the last matching database name, so mnCurrentDatabase is
-                        // reset to that one before querying SqlServerImages.
-                        mnCurrentDatabase = Convert.ToInt32(sTable.Substring("ClientImages".Length));
-
-                        SqlCommand dcSql = new SqlCommand(sSQL, SqlServerImages);
-                        SqlDataReader dr = dcSql.ExecuteReader();
-                        List<string> lTableNames = new List<string>();
-                        if (dr.HasRows)
-                        {
-                            while (dr.Read())
-                                lTableNames.Add(dr.GetString(0));
-                        }
-                        dr.Close();
-
-                        for (int nTable = 0; nTable < lTableNames.Count; nTable++)
-                        {
-                            // Closing brackets are doubled so a table name cannot end the
-                            // bracketed identifier early.
-                            sSQL = "SELECT TOP 1 * FROM [" + lTableNames[nTable].Replace("]", "]]") + "]";
-                            dcSql = new SqlCommand(sSQL, SqlServerImages);
-                            dr = dcSql.ExecuteReader();
-                            DataTable dt = dr.GetSchemaTable();
-                            List<string> lFieldNames = new List<string>();
-
-                            for (int i = 0; i < dt.Rows.Count; i++)
-                            {
-                                string sCol = dt.Rows[i]["ColumnName"].ToString();
-                                string sTyp = dt.Rows[i]["DataTypeName"].ToString();
-                                string sWid = dt.Rows[i]["ColumnSize"].ToString();
-                                lFieldNames.Add(sCol);
-                                // Keys have the form "+Column|Table+", e.g. "+ScanDate|Images+". A
-                                // column already present is kept as first seen.
-                                if (!lTableFieldLengths.ContainsKey("+" + sCol + "|" + lTableNames[nTable] + "+"))
-                                    lTableFieldLengths.Add("+" + sCol + "|" + lTableNames[nTable] + "+", new ColumnType(sCol, sTyp, sWid));
-                            }
-                            dr.Close();
-                            if (!lTableFields.ContainsKey(lTableNames[nTable]))
-                                lTableFields.Add(lTableNames[nTable], lFieldNames);
-                        }
-                    }
-                    catch
-                    {
-                        System.Threading.Thread.Sleep(1000);
-                    }
-                }
-            }
+                LoadImageTableFields(sTable);
 
             return bOpen;
+        }
+
+        // get a list of fields for each table of an image database
+        private void LoadImageTableFields(string sDatabase)
+        {
+            for (int nCount = 0; nCount++ < 2; )
+            {
+                try
+                {
+                    string sSQL = "SELECT name FROM dbo.sysobjects WHERE xtype = 'U' ";
+                    // mnCurrentDatabase is set to the given database before querying SqlServerImages.
+                    mnCurrentDatabase = Convert.ToInt32(sDatabase.Substring("ClientImages".Length));
+
+                    SqlCommand dcSql = new SqlCommand(sSQL, SqlServerImages);
+                    SqlDataReader dr = dcSql.ExecuteReader();
+                    List<string> lTableNames = new List<string>();
+                    if (dr.HasRows)
+                    {
+                        while (dr.Read())
+                            lTableNames.Add(dr.GetString(0));
+                    }
+                    dr.Close();
+
+                    for (int nTable = 0; nTable < lTableNames.Count; nTable++)
+                    {
+                        // Closing brackets are doubled so a table name cannot end the
+                        // bracketed identifier early.
+                        sSQL = "SELECT TOP 1 * FROM [" + lTableNames[nTable].Replace("]", "]]") + "]";
+                        dcSql = new SqlCommand(sSQL, SqlServerImages);
+                        dr = dcSql.ExecuteReader();
+                        DataTable dt = dr.GetSchemaTable();
+                        List<string> lFieldNames = new List<string>();
+
+                        for (int i = 0; i < dt.Rows.Count; i++)
+                        {
+                            string sCol = dt.Rows[i]["ColumnName"].ToString();
+                            string sTyp = dt.Rows[i]["DataTypeName"].ToString();
+                            string sWid = dt.Rows[i]["ColumnSize"].ToString();
+                            lFieldNames.Add(sCol);
+                            // Keys have the form "+Column|Table+", e.g. "+ScanDate|Images+". A
+                            // column already present is kept as first seen.
+                            if (!lTableFieldLengths.ContainsKey("+" + sCol + "|" + lTableNames[nTable] + "+"))
+                                lTableFieldLengths.Add("+" + sCol + "|" + lTableNames[nTable] + "+", new ColumnType(sCol, sTyp, sWid));
+                        }
+                        dr.Close();
+                        if (!lTableFields.ContainsKey(lTableNames[nTable]))
+                            lTableFields.Add(lTableNames[nTable], lFieldNames);
+                    }
+                }
+                catch
+                {
+                    System.Threading.Thread.Sleep(1000);
+                }
+            }
         }
 
         // open user certificate

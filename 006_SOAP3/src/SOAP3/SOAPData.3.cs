@@ -804,6 +804,7 @@ namespace SOAP3
                         // The new database gets its key and certificate as the ones opened at the start.
                         CheckCertificate(true);
                         SelectImageCertificate();
+                        LoadImageTableFields(sDatabase);
                     }
                 }
                 catch
