@@ -61,10 +61,40 @@ namespace TRMPreview.Tests
 			foreach (DataRow row in Doc.JobDataReference.Data.Tables["Fiber"].Rows)
 				rows.Add(row["FiberNumber"] + ":" + ((List<string>)row["ContainedFileList"]).Count);
 			Assert.Equal(new[] { "1:4", "2:3" }, rows.ToArray());
-			Assert.Equal(6, Doc.Pages.Count);
+			Assert.Equal(3, Doc.Pages.Count);
 			Assert.Equal("Demo/SiteA_SiteB/C1", Doc.GetPageKey(1));
 			Assert.Equal("2", Doc.GetUserValue("FiberCount"));
 			Assert.Equal("4", Doc.GetUserValue("TraceCount"));
+		}
+
+		[Fact]
+		public void JobSummaryIsLaidOutOncePerJob()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			Assert.Single(Doc.Pages, p => Find<OLTS_Table>(p) != null);
+		}
+
+		[Fact]
+		public void EachPageHasOneFooterAndATableThatFitsIsNotSplit()
+		{
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			foreach (PageElement page in Doc.Pages)
+				Assert.Single(page.Children, e => e is Footer);
+			OTDRLossTable loss = Find<OTDRLossTable>(Doc.Pages[0]);
+			Assert.Equal(new[] { 0, 2 }, new[] { loss.StartRow, loss.EndRow });
+		}
+
+		[Fact]
+		public void AnEmptyJobFolderGivesAnEmptyReport()
+		{
+			string empty = Path.Combine(msDir, "empty");
+			Directory.CreateDirectory(empty);
+
+			Host.BuildReport(Doc, Host.Files(empty), false);
+
+			Assert.False(Assert.Single(Doc.Pages).ContainsData);
 		}
 
 		[Fact]
@@ -112,7 +142,7 @@ namespace TRMPreview.Tests
 			Doc.SavePDF(pdf);
 
 			PdfDocument read = PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
-			Assert.Equal(6, read.PageCount);
+			Assert.Equal(3, read.PageCount);
 			Assert.Equal(Doc.PrintBounds.Width, read.Pages[0].Width.Point);
 		}
 
@@ -132,7 +162,7 @@ namespace TRMPreview.Tests
 			using (Host.CancelProgress())
 				Host.BuildReport(Doc, Host.Files(msDir), true);
 
-			Assert.Equal(3, Doc.Pages.Count);
+			Assert.Equal(2, Doc.Pages.Count);
 		}
 
 		[Fact]

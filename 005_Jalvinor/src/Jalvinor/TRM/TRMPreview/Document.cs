@@ -2227,7 +2227,7 @@ namespace Jalvinor.TRM.TRMPreview
         }
         /// <summary>
         /// Removes pages from nStartPage on whose ContainsData is false and returns the remaining
-        /// count; nothing is removed while there is at most one page. Indexes are collected first
+        /// count; one page always stays. Indexes are collected first
         /// and removed from the highest down, so earlier removals do not shift later ones. Example:
         /// 5 pages, start 2, pages 2 and 4 empty: page 4 then page 2 go, and 3 is returned.
         /// </summary>
@@ -2241,7 +2241,7 @@ namespace Jalvinor.TRM.TRMPreview
                     lPagesWithNoData.Add(i);
                 }
             }
-            for (int i = lPagesWithNoData.Count - 1; i >= 0; i--)
+            for (int i = lPagesWithNoData.Count - 1; i >= 0 && Pages.Count > 1; i--)
             {
                 Pages.RemoveAt(lPagesWithNoData[i]);
             }
@@ -2391,12 +2391,13 @@ namespace Jalvinor.TRM.TRMPreview
                     else
                     {
                         Log("Remove Page"+i.ToString());
-                        // On the caching call the cache matches Pages index for index, because
-                        // Pages was empty when this row started, so the same index is removed from
-                        // both; i steps back because the list shrinks.
+                        // On the caching call the pages after this one are the base copies still
+                        // to come, each with its entry at the end of the cache, so this page's entry
+                        // lies as far from the cache's end (pages inserted by the layout have none);
+                        // i steps back because the list shrinks.
                         if (bStorePages)
                         {
-                            mlStoredPages.RemoveAt(i);
+                            mlStoredPages.RemoveAt(mlStoredPages.Count - (Pages.Count - i));
                         }
                         i--;
                         Pages.Remove(page);

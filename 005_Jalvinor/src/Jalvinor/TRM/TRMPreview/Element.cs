@@ -917,7 +917,14 @@ namespace Jalvinor.TRM.TRMPreview
                 Element element = Children[i];
                 element.DataIndex = DataIndex;
                 element.DynamicSizing = (DynamicSizing && element.Children.Count > 0);
+                float fTopOffset = TopOffset;
                 element.SizeElement(xgr);
+                // A table sets its height after the base sizing has claimed the whole content
+                // height for it, so the offset takes the final height.
+                if (element.Alignment == Alignments.Top)
+                {
+                    TopOffset = fTopOffset + element.ElementRect.Height;
+                }
                 if (ChildColumns.Count > element.Column)
                 {
                     if (element.PositionBy != Positioning.Fill || (element.Alignment != Alignments.Top && element.Alignment != Alignments.Bottom))
