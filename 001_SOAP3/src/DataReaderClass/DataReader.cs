@@ -37,8 +37,9 @@ namespace DataReaderClass
 				// checksum is "x" and the data becomes "a~b".
 				string sSHA = sData.Substring(nEnd+5, nEndCRC-(nEnd+5));
 				sData = sData.Substring(0,nEnd);
-				System.Security.Cryptography.SHA1 hash = new System.Security.Cryptography.SHA1CryptoServiceProvider();
-				byte[] hashed = hash.ComputeHash(System.Text.Encoding.UTF8.GetBytes(sData));
+				byte[] hashed;
+				using (System.Security.Cryptography.SHA1 hash = new System.Security.Cryptography.SHA1CryptoServiceProvider())
+					hashed = hash.ComputeHash(System.Text.Encoding.UTF8.GetBytes(sData));
 				string sNewSHA = System.Text.Encoding.UTF8.GetString( hashed );
 				if (sNewSHA != sSHA)
 					throw new Exception("CheckSum Error");
@@ -138,11 +139,11 @@ namespace DataReaderClass
 			{
 				lIndexes.Add(lIndex[sIndex], sIndex);
 			}
-			// Looks up by position, so parsed header positions must run unbroken from 0.
-			for(int i = 0; i < lIndexes.Count; i++)
+			// Adds columns in order of their parsed header positions.
+			foreach(KeyValuePair<int, string> kv in lIndexes)
 			{
-				DataColumn dc = dt.Columns.Add(lIndexes[i]);
-				dc.DataType = Type.GetType(lTypeIndex[i]);
+				DataColumn dc = dt.Columns.Add(kv.Value);
+				dc.DataType = Type.GetType(lTypeIndex[kv.Key]);
 			}
 		}
 
@@ -162,7 +163,7 @@ namespace DataReaderClass
 						if(lTypeIndex[lIndex[sIndex]] == "System.Decimal")
 						{
 							// strip off the last two digits.
-							dr[sIndex] = strValue.Substring(0, strValue.Length-2);
+							dr[sIndex] = strValue.Length > 2 ? strValue.Substring(0, strValue.Length-2) : "0";
 						}
 						else
 							dr[sIndex] = strValue;

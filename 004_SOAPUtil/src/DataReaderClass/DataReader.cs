@@ -36,8 +36,9 @@ namespace DataReaderClass
 				string sCRC = sData.Substring(nSHA + 5, nSHA2 - (nSHA + 5));
 				sData = sData.Substring(0, nSHA);
 
-				var mySHA = new SHA1CryptoServiceProvider();
-				byte[] data = mySHA.ComputeHash(Encoding.UTF8.GetBytes(sData));
+				byte[] data;
+				using (var mySHA = new SHA1CryptoServiceProvider())
+					data = mySHA.ComputeHash(Encoding.UTF8.GetBytes(sData));
 
 				string text = Encoding.UTF8.GetString(data);
 				if (text != sCRC)
@@ -152,10 +153,10 @@ namespace DataReaderClass
 				sl.Add(lIndex[key], key);
 			}
 
-			for (int i = 0; i < sl.Count; i++)
+			foreach (KeyValuePair<int, string> kv in sl)
 			{
-				var col = dt.Columns.Add(sl[i]);
-				col.DataType = Type.GetType(lTypeIndex[i]);
+				var col = dt.Columns.Add(kv.Value);
+				col.DataType = Type.GetType(lTypeIndex[kv.Key]);
 			}
 		}
 
@@ -172,7 +173,7 @@ namespace DataReaderClass
 					{
 						if (lTypeIndex[lIndex[key]] == "System.Decimal")
 						{
-							row[key] = x.Substring(0, x.Length - 2);
+							row[key] = x.Length > 2 ? x.Substring(0, x.Length - 2) : "0";
 						}
 						else
 						{
