@@ -83,10 +83,10 @@ namespace SOAP3
 				sCmd = sCmd.Replace(ch.ToString(), "");
 			}
 
-			sCmd = sCmd.Replace(", '", ", ~");
-			sCmd = sCmd.Replace("', ", "~, ");
+			sCmd = sCmd.Replace(", '", ", \u0001");
+			sCmd = sCmd.Replace("', ", "\u0001, ");
 			sCmd = sCmd.Replace("'", "''");
-			sCmd = sCmd.Replace("~", "'");
+			sCmd = sCmd.Replace("\u0001", "'");
 
 			if (bClearCarriageReturns)
 			{
@@ -285,7 +285,7 @@ namespace SOAP3
 			int iReturn = -1;
 			string sCmd = "SELECT VisitID from Visits WHERE PatientID=" + nPatientID.ToString()
 				+ " AND VisitDate>='" + dateTime.ToString("MM/dd/yyyy 00:00")
-				+ "' AND VisitDate<='" + dateTime.ToString("MM/dd/yyyy 23:59")
+				+ "' AND VisitDate<'" + dateTime.AddDays(1).ToString("MM/dd/yyyy 00:00")
 				+ "' AND (Deleted is null OR Deleted='false')";
 			string sResult = GetDataRow(sCmd);
 			DataReaderClass.DataReader reader = new DataReaderClass.DataReader(sResult);
@@ -744,13 +744,14 @@ namespace SOAP3
 			int iRetryCounter = 0;
 			while (iRetryCounter++ < 2)
 			{ 
+				SqlDataReader reader = null;
 				try
 				{
 					lTableFieldLengths.Clear();
 					lTableFields.Clear();
 					string sCmd = "SELECT name FROM dbo.sysobjects WHERE xtype = 'U' ";
 					SqlCommand cmd = new SqlCommand(sCmd, SqlServer);
-					SqlDataReader reader = cmd.ExecuteReader();
+					reader = cmd.ExecuteReader();
 					List<string> tables = new List<string>();
 					if (reader.HasRows)
 					{
@@ -780,6 +781,10 @@ namespace SOAP3
 					}
 				} catch
 				{
+					if (reader != null && !reader.IsClosed)
+					{
+						reader.Close();
+					}
 					System.Threading.Thread.Sleep(1000);
 				}
 			}

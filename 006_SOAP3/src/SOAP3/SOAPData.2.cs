@@ -102,14 +102,14 @@ namespace SOAP3
             {
                 sCmd = sCmd.Replace(c.ToString(), "");
             }
-            // The order matters. Delimiter quotes are parked as '~' so the next step does not
-            // double them, and then turned back into quotes. Any '~' already in the input also
-            // comes out as an apostrophe.
-            sCmd = sCmd.Replace(", '", ", ~");
-            sCmd = sCmd.Replace("', ", "~, ");
+            // The order matters. Delimiter quotes are parked as character 1, which the step above
+            // has removed from the input, so the next step does not double them, and then turned
+            // back into quotes.
+            sCmd = sCmd.Replace(", '", ", \u0001");
+            sCmd = sCmd.Replace("', ", "\u0001, ");
             // Only apostrophes not next to ", " remain at this point, and each becomes two.
             sCmd = sCmd.Replace("'", "''");
-            sCmd = sCmd.Replace("~", "'");
+            sCmd = sCmd.Replace("\u0001", "'");
 
             if (bClearCarriageReturns)
             {
@@ -357,7 +357,7 @@ namespace SOAP3
             string sCommand = "SELECT VisitID from Visits WHERE "
                 + "PatientID=" + nPatientID
                 + " AND VisitDate>='" + dateTime.ToString("MM/dd/yyyy 00:00")
-                + "' AND VisitDate<='" + dateTime.ToString("MM/dd/yyyy 23:59")
+                + "' AND VisitDate<'" + dateTime.AddDays(1).ToString("MM/dd/yyyy 00:00")
                 + "' AND (Deleted is null OR Deleted='false')";
 
             string sRow = GetDataRow(sCommand);
@@ -926,6 +926,7 @@ namespace SOAP3
             int nLoop = 0;
             while(nLoop++ < 2)
             {
+                SqlDataReader dRdr = null;
                 try
                 {
                     lTableFieldLengths.Clear();
@@ -934,7 +935,7 @@ namespace SOAP3
                     // xtype 'U' limits the cache to user tables.
                     string sCommand = "SELECT name FROM dbo.sysobjects WHERE xtype = 'U' ";
                     SqlCommand dcCommand = new System.Data.SqlClient.SqlCommand(sCommand, SqlServer);
-                    SqlDataReader dRdr = dcCommand.ExecuteReader();
+                    dRdr = dcCommand.ExecuteReader();
 
                     List<string> tables = new List<string>(); 
                     if(dRdr.HasRows)
@@ -968,6 +969,10 @@ namespace SOAP3
                 }
                 catch
                 {
+                    if (dRdr != null && !dRdr.IsClosed)
+                    {
+                        dRdr.Close();
+                    }
                     System.Threading.Thread.Sleep(1000);
                 }
             }
