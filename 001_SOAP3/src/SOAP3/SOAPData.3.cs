@@ -23,14 +23,12 @@ namespace SOAP3
             // open master
             ImageDatabaseOpen = GetConnection(ref dcSqlServerMaster, new string[] { "localhost" }, "");
             // find the image databases
-            for (int nCount = 0; nCount++ < 2; )
+            for (int nCount = 0; nCount++ < 2 && !bOpen; )
             {
                 // This block runs at most twice; a failure waits one second and retries the whole
-                // listing. A clean pass also runs again, so the Contains checks below keep entries
-                // from doubling up.
+                // listing. The Contains checks below keep entries from doubling up on a retry.
                 try
                 {
-                    bOpen = true;
                     string sSQL = "SELECT name FROM sys.databases";
                     SqlCommand dcSql = new SqlCommand(sSQL, dcSqlServerMaster);
                     SqlDataReader dr = dcSql.ExecuteReader();
@@ -61,6 +59,10 @@ namespace SOAP3
                                         {
                                             dcSqlServerImages.Add(mnCurrentDatabase, dcSql2);
                                         }
+                                        else
+                                        {
+                                            dcSql2.Close();
+                                        }
                                     }
                                     // open the certificate
                                     for (int i = 0; i++ < 6; )
@@ -85,6 +87,7 @@ namespace SOAP3
                         }
                     }
                     dr.Close();
+                    bOpen = true;
                 }
                 catch
                 {
@@ -353,19 +356,22 @@ namespace SOAP3
                         // This starts at 1 so the loop runs at least once. The final pass writes
                         // zero bytes.
                         int size = 1;
-                        FileStream fs = new FileStream(Path.Combine(directory, "Data.bak"), FileMode.Open);
-                        while (size > 0)
+                        using (FileStream fs = new FileStream(Path.Combine(directory, "Data.bak"), FileMode.Open))
                         {
-                            size = fs.Read(data, 0, data.Length);
-                            s.Write(data, 0, size);
+                            while (size > 0)
+                            {
+                                size = fs.Read(data, 0, data.Length);
+                                s.Write(data, 0, size);
+                            }
+                            fs.Close();
                         }
-                        fs.Close();
                         s.CloseEntry();
                         s.Close();
                     }
                     catch (Exception xe)
                     {
                         sError = xe.Message;
+                        try { s.Close(); } catch { }
                     }
                     // delete the backup
                     File.Delete(Path.Combine(directory, "Data.bak"));
@@ -488,6 +494,8 @@ namespace SOAP3
             // back up
             sTable = "Backup Database [" + sFile.Replace("]", "]]") + "] To Disk = '" + Path.Combine(sPath, sFile + ".bak").Replace("'", "''") + "'";
             ExecuteImageCommand(sTable);
+            if (!File.Exists(Path.Combine(sPath, sFile + ".bak")))
+                return;
 
             // compress the backup
             string sDestination = Path.Combine(sPath, DateTime.Now.ToString("yyyyMMdd") + sFile + "-Scans.zip");
@@ -502,18 +510,21 @@ namespace SOAP3
 
                 byte[] data = new byte[65535];
                 int size = 1;
-                FileStream fs = new FileStream(Path.Combine(sPath, sFile + ".bak"), FileMode.Open);
-                while (size > 0)
+                using (FileStream fs = new FileStream(Path.Combine(sPath, sFile + ".bak"), FileMode.Open))
                 {
-                    size = fs.Read(data, 0, data.Length);
-                    s.Write(data, 0, size);
+                    while (size > 0)
+                    {
+                        size = fs.Read(data, 0, data.Length);
+                        s.Write(data, 0, size);
+                    }
+                    fs.Close();
                 }
-                fs.Close();
                 s.CloseEntry();
                 s.Close();
             }
             catch
             {
+                try { s.Close(); } catch { }
             }
             // delete the backup
             File.Delete(Path.Combine(sPath, sFile + ".bak"));
@@ -639,7 +650,7 @@ namespace SOAP3
                 }
             }
             // open connection
-            else if (AuditsServer.State == System.Data.ConnectionState.Open)
+            if (AuditsServer.State == System.Data.ConnectionState.Open)
             {
                 // check for Audits table
                 List<string> sTables = new List<string>();
@@ -668,7 +679,7 @@ namespace SOAP3
                 MessageBox.Show("Audits database not found on THIS computer");
             }
 
-            // A fresh create returns true without creating the Audit table in this call.
+            // A fresh create also builds the Audit table before returning true.
             return true;
         }
 
