@@ -13,7 +13,7 @@ namespace SOAP3
         /// </summary>
         private void InitDemographics()
         {
-            // Any exception from the SQL steps ends the method without reporting. Steps after the
+            // Any exception from the SQL steps ends the method and is written to the trace output. Steps after the
             // one that threw do not run, so the adapter can be left registered but without
             // commands.
             try
@@ -68,8 +68,9 @@ namespace SOAP3
                 // become Unchanged and are not sent again on the next Update.
                 da["Demographics"].AcceptChangesDuringUpdate = true;
             }
-            catch
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("InitDemographics failed: " + ex);
             }
         }
 

@@ -249,7 +249,7 @@ namespace SOAP3 {
                 da["Demographics"].DeleteCommand = cb.GetDeleteCommand();
                 da["Demographics"].AcceptChangesDuringUpdate = true;
             }
-            catch { }
+            catch (Exception ex) { System.Diagnostics.Trace.TraceError("InitDemographics failed: " + ex); }
         }
 
         /// <summary>
