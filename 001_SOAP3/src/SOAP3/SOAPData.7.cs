@@ -552,7 +552,7 @@ namespace SOAP3
             {
                 if (File.Exists(sFile))
                 {
-                    FileStream fs = File.Open(sFile, FileMode.Open);
+                    FileStream fs = File.Open(sFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     MemoryStream ms = new MemoryStream();
                     ms.SetLength(fs.Length);
                     fs.Read(ms.GetBuffer(), 0, (int)fs.Length);
@@ -574,7 +574,7 @@ namespace SOAP3
             string sResult = string.Empty;
             try
             {
-                sResult = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(sHTML));
+                sResult = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(sHTML));
             }
             catch { } // ignore bad input
             return sResult;
@@ -627,7 +627,10 @@ namespace SOAP3
             try
             {
                 MemoryStream ms = new MemoryStream(Convert.FromBase64String(s64));
-                img = Image.FromStream(ms);
+                using (Image imgTemp = Image.FromStream(ms))
+                {
+                    img = new Bitmap(imgTemp);
+                }
                 ms.Close();
                 return img;
             }
@@ -1029,7 +1032,12 @@ namespace SOAP3
                     if (drRead["DOB"].Length > 0)
                     {
                         DateTime dtPatient = Convert.ToDateTime(drRead["DOB"]);
-                        nAge = (int)(DateTime.Now.Subtract(dtPatient).TotalDays / 365);
+                        DateTime dtToday = DateTime.Today;
+                        nAge = dtToday.Year - dtPatient.Year;
+                        if (dtPatient.Date > dtToday.AddYears(-nAge))
+                        {
+                            nAge--;
+                        }
                     }
                 }
                 catch { }

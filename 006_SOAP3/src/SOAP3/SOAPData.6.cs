@@ -626,7 +626,7 @@ namespace SOAP3
             string s64 = string.Empty;
             try
             {
-                s64 = System.Convert.ToBase64String(Encoding.ASCII.GetBytes(sHTML));
+                s64 = System.Convert.ToBase64String(Encoding.UTF8.GetBytes(sHTML));
             }
             catch
             {

@@ -593,11 +593,13 @@ namespace SOAP3
 				try {
 					if (dr["DOB"].Length > 0) {
 						DateTime dtDOB = Convert.ToDateTime(dr["DOB"]);
-						// Age is whole years taken as days / 365, with the fraction dropped. For
-						// example, 3652 days gives 10. Because leap days are ignored, the result
-						// can turn over a day or so early near a birthday. An empty DOB, a missing
+						// Age is whole years, turning over on the birthday. An empty DOB, a missing
 						// patient or an unparsable DOB gives 0.
-						nAge = (int)(DateTime.Now.Subtract(dtDOB).TotalDays / 365.0);
+						DateTime dtToday = DateTime.Today;
+						nAge = dtToday.Year - dtDOB.Year;
+						if (dtDOB.Date > dtToday.AddYears(-nAge)) {
+							nAge--;
+						}
 					}
 				} catch {
 					
