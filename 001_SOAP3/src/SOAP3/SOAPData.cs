@@ -557,7 +557,8 @@ namespace SOAP3
             // Grab from Demographics
             string sCmd = "SELECT DateOfAccident FROM Demographics WHERE PatientID=" + nPatientID.ToString();
             string sDataRow = GetDataRow(sCmd);
-            if (sDataRow.Length == 0)
+            DataReader dr0 = new DataReader(sDataRow);
+            if (dr0.ReadLine() == null || dr0["DateOfAccident"].Length == 0)
             {
                 // Grab First Visit Date
                 sCmd = "SELECT VisitDate FROM Visits WHERE PatientID=" + nPatientID.ToString() + " ORDER BY VisitDate";
@@ -592,8 +593,7 @@ namespace SOAP3
             try
             {
                 string dCmd = "DELETE FROM " + sTable + " WHERE PatientID=" + nPatientID.ToString();
-                ExecuteDataCommand(dCmd);
-                bReturn = true;
+                bReturn = ExecuteDataCommand(dCmd);
             }
             catch
             {
@@ -872,11 +872,12 @@ namespace SOAP3
             int nLimit = 0;
             while (nLimit++ < 2)
             {
+                SqlDataReader dr = null;
                 try
                 {
                     SqlCommand myCommand = new SqlCommand(sCmd, SqlServerImages);
                     myCommand.CommandTimeout = 120;
-                    SqlDataReader dr = myCommand.ExecuteReader();
+                    dr = myCommand.ExecuteReader();
 
                     StringBuilder sData = new StringBuilder();
 
@@ -933,6 +934,10 @@ namespace SOAP3
                 }
                 catch
                 {
+                    if (dr != null)
+                    {
+                        dr.Close();
+                    }
                     Thread.Sleep(1000);
                 }
             }

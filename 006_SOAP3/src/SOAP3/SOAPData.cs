@@ -498,8 +498,9 @@ namespace SOAP3
             // Check to see if an accident has been selected
             String sCmd = "SELECT DateOfAccident FROM Demographics WHERE PatientID=" + nPatientID.ToString();
             String sRow = GetDataRow(sCmd);
+            DataReader drAccident = new DataReader(sRow);
 
-            if (sRow.Length == 0)
+            if (drAccident.ReadLine() == null || drAccident["DateOfAccident"].Length == 0)
             {
                 // Get visit row
                 sCmd = "SELECT VisitDate FROM Visits WHERE PatientID=" + nPatientID.ToString() + " ORDER BY VisitDate";
