@@ -637,8 +637,8 @@ namespace SOAP3
                 try
                 {
                     // This re-reads the Version table only to test whether the database is
-                    // reachable. The message appears only if that second query also throws, and it
-                    // shows both errors.
+                    // reachable. If that second query also throws, the message shows both errors;
+                    // otherwise the original error is shown.
                     String sVersion = "";
                     String sCommand = "SELECT VersionNum FROM Version";
                     String sResponse = GetDataRow(sCommand);
@@ -647,6 +647,7 @@ namespace SOAP3
                     {
                         sVersion = dr["VersionNum"];
                     }
+                    MessageBox.Show(x.Message);
                 }
                 catch (Exception ex)
                 {

@@ -675,6 +675,7 @@ namespace SOAP3
                     DataReader drVer = new DataReader(sStringVer);
                     if (drVer.LastLine() != null)
                         sExeVersion = drVer["VersionNum"];
+                    MessageBox.Show(ex.Message);
                 }
                 catch (Exception ex1)
                 {
