@@ -8,13 +8,15 @@ using System.Text;
 namespace DataPortal
 {
     /// <summary>
-    /// Wraps a single PhiMailConnector. Each Send or Receive call signs in with the stored
-    /// credentials and closes the connection when it finishes normally.
+    /// Wraps a PhiMailConnector, made anew for a call once the previous one was closed. Each Send
+    /// or Receive call signs in with the stored credentials and closes the connection when it finishes.
     /// </summary>
     public class DirectMailConnect
     {
         private string m_user;
         private string m_password;
+        private string m_host;
+        private int m_port;
         private PhiMailConnector m_pc;
 
         public class ReceivedMessage
@@ -78,9 +80,11 @@ namespace DataPortal
         {
             try
             {
-                m_pc = new PhiMailConnector(host, port);
+                m_host = host;
+                m_port = port;
                 m_user = user;
                 m_password = password;
+                m_pc = new PhiMailConnector(host, port);
             }
             catch (Exception ex1)
             {
@@ -97,6 +101,10 @@ namespace DataPortal
             // 2. Connect to the server 
             try
             {
+                if (m_pc == null)
+                {
+                    m_pc = new PhiMailConnector(m_host, m_port);
+                }
                 // This method either returns true or throws. It never returns false.
                 m_pc.AuthenticateUser(m_user, m_password);
                 blnConnected = true;
@@ -113,7 +121,14 @@ namespace DataPortal
         /// </summary>
         private void Disconnect()
         {
-            m_pc.Close();
+            try
+            {
+                m_pc.Close();
+            }
+            finally
+            {
+                m_pc = null;
+            }
         }
         /// <summary>
         /// Sending a mail containing CDA attachment
@@ -174,14 +189,15 @@ namespace DataPortal
 
                         List<PhiMailConnector.SendResult> res = m_pc.Send();
 
-                        // Success and the error text come only from the first result in the list.
-                        if (res[0].Succeeded)
+                        // Success needs every result in the list to succeed. Error texts are joined.
+                        blnSendSuccess = res.Count > 0;
+                        foreach (PhiMailConnector.SendResult r in res)
                         {
-                            blnSendSuccess = true;
-                        }
-                        else
-                        {
-                            additionalMessage = res[0].ErrorText;
+                            if (!r.Succeeded)
+                            {
+                                blnSendSuccess = false;
+                                additionalMessage += (additionalMessage.Length > 0 ? "; " : string.Empty) + r.ErrorText;
+                            }
                         }
                     }
 
@@ -193,6 +209,10 @@ namespace DataPortal
             }
             catch (Exception ex)
             {
+                if (blnConnected)
+                {
+                    try { Disconnect(); } catch { }
+                }
                 throw ex;
             }
 
@@ -207,9 +227,10 @@ namespace DataPortal
             // Errors are not thrown from here. They are reported through CallSuccess and
             // ErrorMessage.
             ReceivedMessage receivedMessage = new ReceivedMessage();
+            bool blnConnected = false;
             try
             {
-                bool blnConnected = Connect();
+                blnConnected = Connect();
 
                 /// check mailbox
                 PhiMailConnector.CheckResult cr = m_pc.Check();
@@ -305,6 +326,10 @@ namespace DataPortal
             }
             catch (Exception ex)
             {
+                if (blnConnected)
+                {
+                    try { Disconnect(); } catch { }
+                }
                 receivedMessage.MessagePresent = false;
                 receivedMessage.CallSuccess = false;
                 receivedMessage.ErrorMessage = ex.Message;
