@@ -114,8 +114,8 @@ namespace DataPortal.QRDAExt
             try
             {
                 var xslObj = new System.Xml.Xsl.XslCompiledTransform();
-                // Any load or transform failure is caught below, and the method then returns an
-                // empty string rather than throwing.
+                // Any load or transform failure is passed on to the caller once the readers below
+                // have been closed.
                 xslObj.Load(xsltPath);
 
                 SR = new StringReader(rawXml);
@@ -130,8 +130,9 @@ namespace DataPortal.QRDAExt
             }
             catch (Exception ex)
             {
-                // The exception text is built and discarded, so callers see only an empty result.
+                // The exception is rethrown so callers can tell a failure from an empty result.
                 ex.ToString();
+                throw;
             }
             finally
             {
@@ -148,7 +149,7 @@ namespace DataPortal.QRDAExt
                     SW = null;
                 }
             }
-            // Empty when the stylesheet could not be loaded or applied.
+            // Reached only when the stylesheet was loaded and applied.
             return OutFormattedXml;
         }
     }
