@@ -109,8 +109,11 @@ public class MedlinePlusHelper
         {
             return null;
         }
-        System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream());
-        // Neither the response nor the reader is closed here.
-        return sr.ReadToEnd().Trim();
+        using (resp)
+        using (System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream()))
+        {
+            // The reader and the response are closed when this block exits.
+            return sr.ReadToEnd().Trim();
+        }
     }
 }
