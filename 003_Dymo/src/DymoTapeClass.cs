@@ -17,6 +17,34 @@ namespace Dymo
     {
         
         #pragma warning disable 0626
+        [DispId(201)]
+        public virtual extern string FileName { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(202)]
+        public virtual extern int LabelOrientation { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        [param: In()]
+        set; }
+        [DispId(203)]
+        public virtual extern int TextAlignment { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        [param: In()]
+        set; }
+        [DispId(204)]
+        public virtual extern int LabelLength { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        [param: In()]
+        set; }
+        [DispId(205)]
+        public virtual extern int BorderMode { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        [param: In()]
+        set; }
+        [DispId(206)]
+        public virtual extern bool SysTray { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+        [param: In()]
+        set; }
         /// <summary>
         /// DispId 207 fixes the dispatch ID used for late-bound calls to this member. IDs 207-225
         /// must stay in step with the type library or late-bound callers reach the wrong member.

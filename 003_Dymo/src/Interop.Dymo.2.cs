@@ -179,7 +179,7 @@ namespace Dymo
   }
 
   /// <summary>
-  /// Redeclares every IDymoTape method with "new" so the managed vtable order matches the derived
+  /// Redeclares every IDymoTape member with "new" so the managed vtable order matches the derived
   /// COM interface; removing or reordering these entries shifts the slots that calls through
   /// IDymoTape2 land on.
   /// </summary>
@@ -188,6 +188,75 @@ namespace Dymo
   [Guid("04C956F2-6DCD-46A0-AA58-23120F94E80B")]
   public interface IDymoTape2 : IDymoTape
   {
+    
+    [DispId(201)]
+    new string FileName
+    {
+      [return: MarshalAs(UnmanagedType.BStr)]
+      [DispId(201)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      get;
+    }
+    
+    [DispId(202)]
+    new int LabelOrientation
+    {
+      [DispId(202)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      get;
+      [DispId(202)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [param: In()]
+      set;
+    }
+    
+    [DispId(203)]
+    new int TextAlignment
+    {
+      [DispId(203)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      get;
+      [DispId(203)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [param: In()]
+      set;
+    }
+    
+    [DispId(204)]
+    new int LabelLength
+    {
+      [DispId(204)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      get;
+      [DispId(204)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [param: In()]
+      set;
+    }
+    
+    [DispId(205)]
+    new int BorderMode
+    {
+      [DispId(205)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      get;
+      [DispId(205)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [param: In()]
+      set;
+    }
+    
+    [DispId(206)]
+    new bool SysTray
+    {
+      [DispId(206)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      get;
+      [DispId(206)]
+      [MethodImpl(MethodImplOptions.InternalCall)]
+      [param: In()]
+      set;
+    }
     
     /// <summary>
     /// These redeclarations keep the same DispIds (207-225) as the base interface, so both views
