@@ -245,7 +245,7 @@ namespace SOAPUtil
                 Value += (long)(Math.Pow(256, nNumBytes) / 2);
             }
             int i = nNumBytes - 1;
-            abyOutput[nOffset + i] = (byte)(Value / Math.Pow(256, i));
+            abyOutput[nOffset + i] = (byte)((Value >> (8 * i)) & 0xFF);
             if (bSigned)
             {
                 if (bNeg)
@@ -258,7 +258,7 @@ namespace SOAPUtil
             {
                 i--;
                 abyOutput[nOffset + n1] =
-                    (byte)((Value & (long)(Math.Pow(256, i + 1) - 1)) / Math.Pow(256, i));
+                    (byte)((Value >> (8 * i)) & 0xFF);
             }
         }
         #endregion
