@@ -116,7 +116,7 @@ namespace SOAPUtil
         /// </summary>
         public static void NumToWordArrayLSB(short Value, ushort[] aOutput, int nOffset)
         {
-            WordArrayUtil.pvtNumToWordArrayLSB(Value, 2, true, aOutput, nOffset);
+            WordArrayUtil.pvtNumToWordArrayLSB(Value, 1, true, aOutput, nOffset);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace SOAPUtil
         /// </summary>
         public static void NumToWordArrayLSB(int Value, ushort[] aOutput, int nOffset)
         {
-            WordArrayUtil.pvtNumToWordArrayLSB(Value, 4, true, aOutput, nOffset);
+            WordArrayUtil.pvtNumToWordArrayLSB(Value, 2, true, aOutput, nOffset);
         }
 
         /// <summary>
@@ -132,7 +132,10 @@ namespace SOAPUtil
         /// </summary>
         public static void NumToWordArrayLSB(long Value, ushort[] aOutput, int nOffset)
         {
-            WordArrayUtil.pvtNumToWordArrayLSB(Value, 8, true, aOutput, nOffset);
+            for (int n1 = 0; n1 < 4; n1++)
+            {
+                aOutput[nOffset + n1] = unchecked((ushort)(Value >> (16 * n1)));
+            }
         }
 
         /// <summary>
