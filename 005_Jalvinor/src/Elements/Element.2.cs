@@ -536,7 +536,7 @@ namespace Elements{
 				if(col.DataRelation.Length <= 0){
 					if(col.Field.StartsWith("TimeStamp") && dr.Table.Columns.Contains("TimeStamp")){
 						string[] sTimes = col.Field.Split("|".ToCharArray());
-						if(sTimes.Length > 1){
+						if(sTimes.Length > 1 && dr["TimeStamp"].ToString().Length > 0){
 							DateTime dt = DateTime.Parse(dr["TimeStamp"].ToString());
 							col.Text = dt.ToString(sTimes[1]);
 						}
@@ -549,7 +549,7 @@ namespace Elements{
 							double nReference = Double.MaxValue;
 							// With a reference the cell shows the difference from it; without one
 							// it shows the raw reading followed by a not-set note.
-							if(dr["Reference"] != DBNull.Value && dr["Reference"].ToString().Length > 1){
+							if(dr["Reference"] != DBNull.Value && dr["Reference"].ToString().Length > 0){
 								nReference = Convert.ToDouble(dr["Reference"]);
 								nValue -= nReference;
 							}
