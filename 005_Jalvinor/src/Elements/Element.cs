@@ -392,6 +392,7 @@
                 if (element == null)
                     return;
 
+                element.Parent = this;
                 Children.Add(element);
             }
 
@@ -414,7 +415,7 @@
                     int i = operatorPos;
                     // Only an operator found after index 0 counts; a Conditional that is empty,
                     // has no operator, or starts with one leaves the result true.
-                    while (Conditional[i] == '!' || Conditional[i] == '=' || Conditional[i] == '>' || Conditional[i] == '<')
+                    while (i < Conditional.Length && (Conditional[i] == '!' || Conditional[i] == '=' || Conditional[i] == '>' || Conditional[i] == '<'))
                         i++;
                     string Operator = Conditional.Substring(operatorPos, i - operatorPos);
                     string CompareB = Conditional.Substring(i);
@@ -485,6 +486,8 @@
                 {
                     case "=":
                         return (nValue1 == nValue2);
+                    case "!=":
+                        return (nValue1 != nValue2);
                     case ">":
                         return (nValue1 > nValue2);
                     case "<":
@@ -666,9 +669,9 @@
                     }
                     // Column and row totals include the child's padding, so they measure the full
                     // ElementRect.
-                    if (ChildColumns.Count > element.Column)
+                    if (element.Column >= 0 && ChildColumns.Count > element.Column)
                         ChildColumns[element.Column] = Math.Max(ChildColumns[element.Column], element.Width + element.LeftPadding + element.RightPadding);
-                    if (ChildRows.Count > element.Row)
+                    if (element.Row >= 0 && ChildRows.Count > element.Row)
                         ChildRows[element.Row] = Math.Max(ChildRows[element.Row], element.Height + element.TopPadding + element.BottomPadding);
                 }
 
