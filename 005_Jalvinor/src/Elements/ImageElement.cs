@@ -104,7 +104,7 @@ namespace Elements
                     // The stream is closed after Image.FromStream, so the bitmap must not need to
                     // reread it later.
                     System.IO.MemoryStream mStreamImage = new MemoryStream(Convert.FromBase64String(sData));
-                    Image = System.Drawing.Image.FromStream(mStreamImage);
+                    Image = new Bitmap(System.Drawing.Image.FromStream(mStreamImage));
                     mStreamImage.Close();
                 }
             }
@@ -119,7 +119,7 @@ namespace Elements
             else if (ContainsResource(FileName))
                  Image = GetResource ( FileName );
             // first look in the resource, then in the Images folder next the url, specific     
-            else if ( (FileName.Length < 4 || FileName[FileName.Length-4]!='.') && Directory.Exists ( sImagePath))  // Search in Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath+ "Images"
+            else if ( !File.Exists(FileName) && (FileName.Length < 4 || FileName[FileName.Length-4]!='.') && Directory.Exists ( sImagePath))  // Search in Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath+ "Images"
             {
                 // Only a name without an extension is searched as "name.*". For example "logo"
                 // matches "logo.png", while "logo.png" has '.' fourth from the end and skips this
@@ -170,19 +170,21 @@ namespace Elements
                     // The multiplication comes before the division so the integer result keeps
                     // precision. For example MaxWidth 200 and a 400x300 picture give a height of
                     // 200*300/400 = 150.
+                    if (Image == null) break;
                     this.Height = MaxWidth * Image.Height / Image.Width;
                     this.Width = MaxWidth;
                     break;
                 case ImageSizing.FixedHeight:
                     // The cast to float keeps the fraction. For example MaxHeight 100 and a
                     // 400x300 picture give a width of 133.33.
+                    if (Image == null) break;
                     this.Width = (float)MaxHeight * Image.Width / Image.Height;
                     this.Height = MaxHeight;
                     break;
                 case ImageSizing.FixedAspect:
                     // The width limit is applied first. The height check then runs on the result,
                     // so a picture too large in both directions ends up inside both limits.
-                    if (Width >= MaxWidth)
+                    if (Width >= MaxWidth && Image != null)
                     {
                         this.Height = MaxWidth * Image.Height / Image.Width;
                         this.Width = MaxWidth;
@@ -247,17 +249,21 @@ namespace Elements
                             fY = Y + Height / 2f - fHeight / 2f;
                             break;
                         case Alignments.Top:
+                            fX = X + Width / 2f - fWidth / 2f;
+                            fY = Y;
                             break;
                         case Alignments.Bottom:
+                            fX = X + Width / 2f - fWidth / 2f;
+                            fY = Y + Height - fHeight;
                             break;
                         case Alignments.HorizCenter:
-                            break;
+                            goto default;
                         case Alignments.VertCenter:
-                            break;
+                            goto default;
                         case Alignments.RightOnDecimal:
-                            break;
+                            goto default;
                         case Alignments.None:
-                            break;
+                            goto default;
                         default:
                             // By default the fitted picture is centred in the box. With the
                             // numbers above, fX = X + 100 - 66.7.
