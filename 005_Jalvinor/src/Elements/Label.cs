@@ -14,9 +14,9 @@ namespace Elements{
 			SizeF size = xgr.MeasureString(sTextCopy, Font);
 			if(Wrap){
 				Element tempElement = this;
-				for(float f = tempElement.Width; tempElement != null && f <= 0; tempElement = tempElement.Parent, f = tempElement.Width);
+				for(float f = tempElement.Width; tempElement != null && f <= 0; tempElement = tempElement.Parent, f = tempElement != null ? tempElement.Width : 0);
 
-				if(tempElement.Width > 0 && size.Width > (tempElement.Width - (tempElement.LeftOffset + tempElement.RightOffset))){
+				if(tempElement != null && tempElement.Width > 0 && size.Width > (tempElement.Width - (tempElement.LeftOffset + tempElement.RightOffset))){
 					Width = Math.Min(size.Width, tempElement.Width - (tempElement.LeftOffset + tempElement.RightOffset));
 					size = xgr.MeasureString(sTextCopy, Font, (int)Width);
 				}
@@ -34,8 +34,8 @@ namespace Elements{
 			case Alignments.HorizCenter:
 				{
 				SizeF size = xgr.MeasureString(Text, Font, (int)Width);
-				// Centering sets X relative to the parent width only, not its X.
-				X = (Parent.Width / 2.0f) - (size.Width / 2.0f);
+				// Centering sets X from the parent's X and width.
+				X = Parent.X + (Parent.Width / 2.0f) - (size.Width / 2.0f);
 				break;
 				}
 			}
