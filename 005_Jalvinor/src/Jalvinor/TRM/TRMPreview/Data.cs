@@ -320,7 +320,7 @@ namespace Jalvinor.TRM.TRMPreview
                                 || nrt == Jalvinor.CF.Settings.ResultsItemType.ATIROpticalResults)
                             {
                                 string sKey = Doc.GetPageKey(DataIndex);
-                                for (int k = 0; k < Doc.OPMReports[sKey].Items.Count; k++)
+                                for (int k = 0; Doc.OPMReports.ContainsKey(sKey) && k < Doc.OPMReports[sKey].Items.Count; k++)
                                 {
                                     OPMItem item = Doc.OPMReports[sKey].Items[k];
                                     if (item.MeasurementType == Jalvinor.CF.TestData.MeasurementType.WaveLength
@@ -925,7 +925,7 @@ namespace Jalvinor.TRM.TRMPreview
                         // part is read from the cord by property name. Without a launch cord, or
                         // without a second part, the field stays empty.
                         case "launchcord":
-                            if (Doc.OPMReports[sKey].Items[0].FiberItem.TestMethod.Cords.ContainsKey("Launch"))
+                            if (Doc.OPMReports[sKey].Items.Count > 0 && Doc.OPMReports[sKey].Items[0].FiberItem.TestMethod.Cords.ContainsKey("Launch"))
                             {
                                 if (fields.Length > 1)
                                 {
@@ -944,7 +944,7 @@ namespace Jalvinor.TRM.TRMPreview
                         // Works the same way as launchcord, for the receive cord of the first
                         // item's test method.
                         case "receivecord":
-                            if (Doc.OPMReports[sKey].Items[0].FiberItem.TestMethod.Cords.ContainsKey("Receive"))
+                            if (Doc.OPMReports[sKey].Items.Count > 0 && Doc.OPMReports[sKey].Items[0].FiberItem.TestMethod.Cords.ContainsKey("Receive"))
                             {
                                 if (fields.Length > 1)
                                 {
