@@ -108,8 +108,8 @@ namespace Jalvinor.TRM.TRMPreview
         /// always describe the same colour after any assignment.
         /// </summary>
         private Color hBackColor = Color.White;
-        private Brush hBackBrush = Brushes.White;
-        private Pen hBackPen = Pens.White;
+        private Brush hBackBrush = new SolidBrush(Color.White);
+        private Pen hBackPen = new Pen(Color.White);
         private Alignments eAlignment = Alignments.Left;
         private Alignments eAlignText = Alignments.Left;
         /// <summary>
@@ -161,8 +161,8 @@ namespace Jalvinor.TRM.TRMPreview
         PdfSharp.Drawing.XPdfFontOptions pdfOptions;
         PdfSharp.Drawing.XFont xFont;
         private Color hForeColor = Color.Black;
-        private Pen hPen = Pens.Black;
-        private Brush hBrush = Brushes.Black;
+        private Pen hPen = new Pen(Color.Black);
+        private Brush hBrush = new SolidBrush(Color.Black);
         private string sFormat = string.Empty;
         private string sFunction = string.Empty;
         /// <summary>
@@ -287,9 +287,8 @@ namespace Jalvinor.TRM.TRMPreview
         }
 
         /// <summary>
-        /// Appends an existing element; a null argument is ignored. Unlike AddChild this leaves the
-        /// element's Parent as it was, so the caller sets Parent when the child needs Doc lookup or
-        /// positioning.
+        /// Appends an existing element and makes this element its Parent, as AddChild does; a null
+        /// argument is ignored.
         /// </summary>
         public void AddElement(Element element)
         {
@@ -297,6 +296,7 @@ namespace Jalvinor.TRM.TRMPreview
             {
                 return;
             }
+            element.Parent = this;
             Children.Add(element);
         }
 
@@ -389,7 +389,7 @@ namespace Jalvinor.TRM.TRMPreview
                 int nAfter = nIndex;
                 // Gathers the whole run of operator characters, so two-character operators such as
                 // "!=" or "^=" are kept together.
-                while (sTest[nAfter] == '!' || sTest[nAfter] == '=' || sTest[nAfter] == '>' || sTest[nAfter] == '^')
+                while (nAfter < sTest.Length && (sTest[nAfter] == '!' || sTest[nAfter] == '=' || sTest[nAfter] == '>' || sTest[nAfter] == '^'))
                 {
                     nAfter++;
                 }
@@ -579,6 +579,8 @@ namespace Jalvinor.TRM.TRMPreview
             {
                 case "=":
                     return (nValue1 == nValue2);
+                case "!=":
+                    return (nValue1 != nValue2);
                 case ">":
                     return (nValue1 > nValue2);
                 case "^":
@@ -925,7 +927,7 @@ namespace Jalvinor.TRM.TRMPreview
                 {
                     TopOffset = fTopOffset + element.ElementRect.Height;
                 }
-                if (ChildColumns.Count > element.Column)
+                if (element.Column >= 0 && ChildColumns.Count > element.Column)
                 {
                     if (element.PositionBy != Positioning.Fill || (element.Alignment != Alignments.Top && element.Alignment != Alignments.Bottom))
                     {
@@ -939,7 +941,7 @@ namespace Jalvinor.TRM.TRMPreview
                         }
                     }
                 }
-                if (ChildRows.Count > element.Row)
+                if (element.Row >= 0 && ChildRows.Count > element.Row)
                 {
                     if (element.PositionBy != Positioning.Fill || (element.Alignment != Alignments.Left && element.Alignment != Alignments.Right))
                     {
