@@ -52,8 +52,7 @@ namespace Jalvinor.TRM.TRMPreview
 		}
 
 		/// <summary>
-		/// Any exception from the save is caught and discarded, so a failed save returns normally
-		/// and the caller gets no error.
+		/// Any exception from the save is passed on to the caller.
 		/// </summary>
 		internal static void SaveFile(CTrace oTrace, string sFileName)
 		{
@@ -62,7 +61,9 @@ namespace Jalvinor.TRM.TRMPreview
 				SaveFile(oTrace, sFileName, false);
 			}
 			catch
-			{ }
+			{
+				throw;
+			}
 		}
 
         internal static string UserGuidePath
