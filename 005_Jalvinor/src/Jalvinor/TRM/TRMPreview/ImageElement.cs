@@ -210,7 +210,7 @@ namespace Jalvinor.TRM.TRMPreview
                 if (lst.Count > Index)                                                                                              //Test if the index was specified is within the range of values.
                     sFullPath = lst[Index];                                                                                         //If the index is in range, use that from the collection of images
             }
-            else if (FileName[FileName.Length - 4] != '.' && Directory.Exists(sPath))
+            else if (FileName.Length > 0 && !File.Exists(FileName) && (FileName.Length < 4 || FileName[FileName.Length - 4] != '.') && Directory.Exists(sPath))
             {
                 string[] s = Directory.GetFiles(sPath, FileName + ".*");
                 if (s.Length > 0)
@@ -386,17 +386,17 @@ namespace Jalvinor.TRM.TRMPreview
                             y1 = y + h / 2 - hNew / 2;
                             break;
                         case Alignments.Top:
-                            break;
+                            goto default;
                         case Alignments.Bottom:
-                            break;
+                            goto default;
                         case Alignments.HorizCenter:
-                            break;
+                            goto default;
                         case Alignments.VertCenter:
-                            break;
+                            goto default;
                         case Alignments.RightOnDecimal:
-                            break;
+                            goto default;
                         case Alignments.None:
-                            break;
+                            goto default;
                         default:
                             x1 = x + w / 2 - wNew / 2;
                             y1 = y + h / 2 - hNew / 2;
