@@ -78,11 +78,22 @@ namespace Jalvinor.TRM.TRMPreview
         /// </summary>
         private int GetImageCount()
         {
+            foreach (ImageItem item in lImageItems.Values)
+            {
+                foreach (Image im in item.Images.Values)
+                {
+                    im.Dispose();
+                }
+            }
             lImageItems.Clear();
             List<string> l = Doc.GetAllImages(this);
             for (int j=0;j<l.Count;j++)
             {
                 ImageItem ii = new ImageItem(l[j]);
+                if (ii.Images.Count == 0)
+                {
+                    continue;
+                }
                 if (!lImageItems.ContainsKey(ii.Key))
                 {
                     lImageItems.Add(ii.Key, ii);
@@ -424,8 +435,8 @@ namespace Jalvinor.TRM.TRMPreview
         }
         /// <summary>
         /// Merges the first entry of another item into this one, at the slot its type selects.
-        /// SortedList.Add throws ArgumentException if that slot is already taken, such as two files
-        /// of the same end type for one fibre.
+        /// If that slot is already taken, such as two files of the same end type for one fibre,
+        /// the other item is dropped and its image released.
         /// </summary>
         internal void Add(ImageItem ii)
         {
@@ -433,6 +444,14 @@ namespace Jalvinor.TRM.TRMPreview
             if (ii.Data[ii.Data.Keys[0]].Type == Jalvinor.CF.Settings.ResultsItemType.REPORT_ONE_SITE)
             {
                 nIndex = 1;
+            }
+            if (img.ContainsKey(nIndex) || data.ContainsKey(nIndex))
+            {
+                foreach (Image im in ii.Images.Values)
+                {
+                    im.Dispose();
+                }
+                return;
             }
             img.Add(nIndex, ii.Images[ii.Images.Keys[0]]);
             data.Add(nIndex, ii.Data[ii.Data.Keys[0]]);
