@@ -654,7 +654,7 @@ namespace Jalvinor.TRM.TRMPreview
                                             if(lossLimits.ContainsKey(item.WaveLength))
                                             {
                                                 //Check length as well
-                                                if(rule.LengthThreshold.GetInUnits(DistanceUnitTypes.Meters) < Convert.ToDouble(this.GetLengthInSelectedUnits(item, DistanceUnitTypes.Meters)))
+                                                if(item.FiberItem.Length != null && rule.LengthThreshold.GetInUnits(DistanceUnitTypes.Meters) < Convert.ToDouble(this.GetLengthInSelectedUnits(item, DistanceUnitTypes.Meters)))
                                                 {
                                                     string lengthKey = item.FiberNumber.ToString() + "_Length";
                                                     if(this.BaseRects.ContainsKey(lengthKey))
@@ -695,15 +695,15 @@ namespace Jalvinor.TRM.TRMPreview
                                 }
 
                                 // The P/F cell exists only for fibers with a positive length; the
-                                // first item creates it and later items only overwrite it with
-                                // Fail.
+                                // first item creates it and later items overwrite it with the
+                                // fiber's folded state once a rule has judged them.
                                 if (item.FiberItem.Length != null && item.FiberItem.Length.InCurrentUnits > 0)
                                 {
                                     if (this.BaseRects.ContainsKey(key) == false)
                                     {
                                         this.BaseRects.Add(key, new CellItem(fiberRows[item.FiberNumber], val, brush, new RectangleF(this.BaseRects["PF"].Rect.Left, rh.Top, this.BaseRects["PF"].Rect.Width, this.BaseRects["PF"].Rect.Height)));
                                     }
-                                    else if (testState == ThresholdStates.Fail)
+                                    else if (testState != ThresholdStates.NA)
                                     {
                                         this.BaseRects[key].BackBrush = brush;
                                         this.BaseRects[key].Text = val;

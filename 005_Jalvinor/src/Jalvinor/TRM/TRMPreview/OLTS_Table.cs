@@ -571,7 +571,7 @@ namespace Jalvinor.TRM.TRMPreview
                                             // going through its two-decimal text form first. A
                                             // fiber longer than the rule's length limit turns its
                                             // Length cell red and fails the whole fiber.
-                                            if (curRule.LengthThreshold.GetInUnits(DistanceUnitTypes.Miles) < 
+                                            if (item.FiberItem.Length != null && curRule.LengthThreshold.GetInUnits(DistanceUnitTypes.Miles) < 
                                                 (float)Convert.ToDouble(GetLengthInSelectedUnits(item, DistanceUnitTypes.Miles)))
                                             {
                                                 string tempID = item.FiberNumber + "_Length";
@@ -609,15 +609,16 @@ namespace Jalvinor.TRM.TRMPreview
                                         break;
                                 }
                                 // The first item of a fiber creates the P/F cell. A later item
-                                // changes it only when the combined state is Fail, so a failure on
-                                // any wavelength or direction shows for the whole fiber.
+                                // changes it when the combined state is Marginal or Fail, so the
+                                // worst result on any wavelength or direction shows for the whole
+                                // fiber.
                                 if (item.FiberItem.Length != null && item.FiberItem.Length.InCurrentUnits > 0)
                                 {
                                     if (!BaseRects.ContainsKey(key))
                                     {
                                         BaseRects.Add(key, new CellItem(rowByFiberNumber[item.FiberNumber], val, backBrush, new RectangleF(BaseRects["PF"].Rect.Left, newRect.Top, BaseRects["PF"].Rect.Width, BaseRects["PF"].Rect.Height)));
                                     }
-                                    else if (state == ThresholdStates.Fail)
+                                    else if (state == ThresholdStates.Marginal || state == ThresholdStates.Fail)
                                     {
                                         BaseRects[key].BackBrush = backBrush;
                                         BaseRects[key].Text = val;
