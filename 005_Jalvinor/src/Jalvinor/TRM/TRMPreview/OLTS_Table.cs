@@ -387,8 +387,11 @@ namespace Jalvinor.TRM.TRMPreview
                         // The sub-cell label is the wavelength's 1-based position in the sorted
                         // list, matching the numbered legend entries, while its key is the rule
                         // key plus the 0-based index that the row step looks up.
-                        int curWaveIndex = 0; while (Wavelengths[curWaveIndex] != wLength) { curWaveIndex++; };
-                        BaseRects.Add(standards2[ruleName].Key + curWaveIndex.ToString(), new CellItem(-1, (curWaveIndex + 1).ToString(), Brushes.LightGray, newRect));
+                        int curWaveIndex = Wavelengths.IndexOf(wLength);
+                        if (curWaveIndex >= 0)
+                        {
+                            BaseRects.Add(standards2[ruleName].Key + curWaveIndex.ToString(), new CellItem(-1, (curWaveIndex + 1).ToString(), Brushes.LightGray, newRect));
+                        }
                         newRect.Offset(newRect.Width, 0);
                     }
                     curRuleIndex++;
@@ -742,7 +745,7 @@ namespace Jalvinor.TRM.TRMPreview
                     Height,
                     BaseRects["Header"].Rect.Width,
                     rowHeight);
-                Height += Wavelengths.Count * headerSize.Height + standards2.Count * headerSize.Height;
+                Height += rowHeight;
                 BaseRects.Add("Row_" + legendRow.ToString(), new CellItem(legendRow, "", Brushes.LightBlue, newRect));
                 // The legend is stored as one more row after the last fiber, so EndRow is raised
                 // to include it in the drawn range.
