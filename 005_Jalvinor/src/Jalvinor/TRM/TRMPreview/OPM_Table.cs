@@ -123,7 +123,7 @@ namespace Jalvinor.TRM.TRMPreview
 				else if (ZAWavelengths.Count > 0)
 				{
 					datarect = new RectangleF(datarect.Left + datarect.Width,BaseRects["Header"].Rect.Top,BaseRects["Header"].Rect.Width-datarect.Width,DataSize.Height);
-					BaseRects.Add("ZATitle",new CellItem(-1,Properties.Resources.txtEnd1End2,System.Drawing.Brushes.LightGray,datarect));
+					BaseRects.Add("ZATitle",new CellItem(-1,Properties.Resources.txtEnd2End1,System.Drawing.Brushes.LightGray,datarect));
 				}
 				
                 datarect = new RectangleF(BaseRects["Header"].Rect.Left,BaseRects["Header"].Rect.Top + BaseRects["Header"].Rect.Height,BaseRects["Header"].Rect.Width,DataSize.Height);
