@@ -37,9 +37,10 @@ namespace Jalvinor.TRM.TRMPreview
             if (lsFileNames.Count > 0)
             {
                 // Only the folder of the first listed file is used. A trace matches when its file
-                // name begins with that folder text, so traces in deeper folders under it are
-                // taken too.
+                // name begins with that folder text followed by a separator, so traces in deeper
+                // folders under it are taken too.
                 string s = System.IO.Path.GetDirectoryName(lsFileNames[0]);
+                if (s.Length > 0 && !s.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) s += System.IO.Path.DirectorySeparatorChar;
                 for (int j = 0; j < Doc.Traces.Count; j++)
                 {
                     if (Doc.Traces[j].Item.FileName.StartsWith(s))
