@@ -72,7 +72,7 @@ namespace Jalvinor.TRM.TRMPreview
             // Column labels start one line below the group labels and are two lines tall, filling
             // the rest of the header.
             y += fSize.Height;
-            headerRect = new RectangleF(headerRect.Left, y, headerRect.Width, fSize.Height * 2);
+            headerRect = new RectangleF(BaseRects["Header"].Rect.Left, y, BaseRects["Header"].Rect.Width, fSize.Height * 2);
             BaseRects.Add("HeaderRow1", new CellItem(-1, headerRect));
 
             for (int i = 0; i < 8; i++)
