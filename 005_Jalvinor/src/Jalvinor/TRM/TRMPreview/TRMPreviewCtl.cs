@@ -173,7 +173,7 @@ namespace Jalvinor.TRM.TRMPreview
 					int nPage = Convert.ToInt32(sPage);
 					nPage = Math.Max(1, nPage);
 					nPage = Math.Min(this.Document.Pages.Count, nPage);
-					if (this.Document.CurrentPage != nPage-1)
+					if (this.Document.CurrentPage != nPage-1 || txtGoto.Text != nPage.ToString())
 					{
 						this.Document.CurrentPage = nPage - 1;
 						// Repaints, and the render handler rewrites the box text if the value was
@@ -220,7 +220,7 @@ namespace Jalvinor.TRM.TRMPreview
 			{
 				btnPrev.Width = this.Width / 2;
 				btnNext.Width = this.Width - btnPrev.Width;
-				btnNext.Left = btnNext.Width;
+				btnNext.Left = btnPrev.Width;
 			}
 		}
 		/// <summary>
@@ -351,11 +351,11 @@ namespace Jalvinor.TRM.TRMPreview
 		{
 			if (pagePreview.ZoomPercent < 300)
 			{
-				// Scrollbar visibility is decided from the size before the increase, with 24 and
+				// Scrollbar visibility is decided from the size after the increase, with 24 and
 				// 20 pixel margins. Stepping from below 300 allows up to 309.
+				pagePreview.ZoomPercent += 10;
 				pagePreview.ShowScrollbars = pagePreview.VirtualPage.Width >= pagePreview.Width - 24
 					|| pagePreview.VirtualPage.Height >= pagePreview.Height - 20;
-				pagePreview.ZoomPercent += 10;
 			}
 		}
 
