@@ -31,7 +31,8 @@ namespace Jalvinor.TRM.TRMPreview {
 			Trace = General.OpenFile( fi.FileName ) as CDrawnTrace;
 
 			Jalvinor.CF.TestData.LocationData location = new Jalvinor.CF.TestData.LocationData( fi.FileName );
-			Trace.JobSite = location.Job;
+			if (Trace != null)
+				Trace.JobSite = location.Job;
 		}
 		
 		/// <summary>
