@@ -330,6 +330,8 @@ namespace SOAP3.Controls
             this.sd.ExecuteDataCommand( sInsertString );
 
             this.SetGridFilter( this.dgDiagnosis, "Diagnosis", GetDiagnosisType() );
+            this.nDiagnosisChangedRow = -1;
+            this.nDisplayedRow = -1;
         }
 
         private void btnDirection_Click(object sender, EventArgs e)
@@ -376,6 +378,15 @@ namespace SOAP3.Controls
         {
             if( !sd.CheckPermissions( true, SOAPData.permissiontypes._Administration, 2 ) ) return;
 
+            if( this.nDiagnosisChangedRow >= 0 )
+            {
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["DiagnosisText"].Value = this.txtDiagnosis.Text.Trim();
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD9"].Value = this.txtICD9.Text.Trim();
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD10"].Value = this.txtICD10.Text.Trim();
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["Modifier"].Value = this.txtModifier.Text.Trim();
+                this.nDiagnosisChangedRow = -1;
+            }
+
             foreach( DataGridViewRow dr in this.dgDiagnosis.Rows )
             {
                 string sIDKey = dr.Cells["ID"].Value.ToString();
@@ -383,6 +394,7 @@ namespace SOAP3.Controls
                 sSQL += " DiagnosisText='" + sd.ProcessStringForSQL(dr.Cells["DiagnosisText"].Value.ToString()) + "',";
                 sSQL += " ICD9='" + sd.ProcessStringForSQL(dr.Cells["ICD9"].Value.ToString()) + "',";
                 sSQL += " ICD10='" + sd.ProcessStringForSQL(dr.Cells["ICD10"].Value.ToString()) + "',";
+                sSQL += " Modifier='" + sd.ProcessStringForSQL(dr.Cells["Modifier"].Value.ToString()) + "',";
                 sSQL += " Snomed='" + sd.ProcessStringForSQL(dr.Cells["Snomed"].Value.ToString()) + "',";
                 sSQL += " Deleted='" + sd.ProcessStringForSQL(dr.Cells["Deleted"].Value.ToString()) + "'";
                 sSQL += " WHERE ID=" + sIDKey;
@@ -390,6 +402,7 @@ namespace SOAP3.Controls
             }
             this.UpdateDatabase();
             this.SetGridFilter(this.dgDiagnosis, "Diagnosis", GetDiagnosisType());
+            this.nDisplayedRow = -1;
 
             this.EnableButtons();
         }
