@@ -756,6 +756,8 @@ namespace SOAP3
                 if (File.Exists(sFileName))
                 {
                     StreamReader srIn = new StreamReader(sFileName);
+                    try
+                    {
                     String sNextLine = "";
                     while ((sNextLine = srIn.ReadLine()) != null)
                     {
@@ -764,7 +766,11 @@ namespace SOAP3
                             ExecuteDataCommand("INSERT INTO LanguageCodes (Code, Description) VALUES ('" + sVer[0].Replace("'", "''")
                                                                                                      + "','" + sVer[1].Replace("'", "''") + "')");
                     }
+                    }
+                    finally
+                    {
                     srIn.Close();
+                    }
                 }
             }
         }
