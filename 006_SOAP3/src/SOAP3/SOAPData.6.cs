@@ -607,7 +607,7 @@ namespace SOAP3
             {
                 if (File.Exists(sFile))
                 {
-                    FileStream fs = File.Open(sFile, FileMode.Open);
+                    FileStream fs = File.Open(sFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     MemoryStream ms = new MemoryStream();
                     ms.SetLength(fs.Length);
                     fs.Read(ms.GetBuffer(), 0, (int)fs.Length);
@@ -672,7 +672,9 @@ namespace SOAP3
             try
             {
                 MemoryStream ms = new MemoryStream(System.Convert.FromBase64String(s64));
-                Image img = Image.FromStream(ms);
+                Image src = Image.FromStream(ms);
+                Image img = new Bitmap(src);
+                src.Dispose();
                 ms.Close();
                 return img;
             }
@@ -747,7 +749,7 @@ namespace SOAP3
                 }
                 else
                 {
-                    nInactivity = System.Convert.ToInt32(ConvertFromString(s));
+                    int.TryParse(ConvertFromString(s), out nInactivity);
                 }
                 s = GetUserVariable<string>("EncryptData");
                 if (s.Length > 0)
