@@ -665,13 +665,13 @@ namespace SOAP3
 					dr.AddColumns(nTable);
 					
 					while (dr.ReadLine() != null) {
-						// Rows that cannot be added are skipped, so the export continues without
-						// them.
+						// A row that cannot be added stops the export, so no file is written
+						// with rows missing.
 						try {
 							DataRow drTable = dr.AddRow(nTable);
 							drTable.AcceptChanges();
 						} catch {
-							//Do nothing.
+							throw;
 						}
 					}
 				}
