@@ -72,7 +72,7 @@ namespace SOAP3
         /// <summary>
         /// Restores a gzip-compressed XML DataSet into the server database. Any server table whose
         /// name matches a table in the backup is dropped and then refilled. The method returns
-        /// without a word if the file is missing, and swallows any failure.
+        /// without a word if the file is missing, and passes any failure on to the caller.
         /// </summary>
         internal void ImportDatabase(string sFileName, System.Data.SqlClient.SqlConnection dcServer)
         {
@@ -132,6 +132,7 @@ namespace SOAP3
                 InitDatabase();
                 AddVersionColumns();
 
+                Exception tableFailure = null;
                 foreach (System.Data.DataTable dt in ds.Tables)
                 {
                     string sTableName = dt.TableName;
@@ -205,6 +206,7 @@ namespace SOAP3
                         // A failure on one table is caught here so the remaining tables are still
                         // attempted.
                         string exm = ex1.Message;
+                        if (tableFailure == null) tableFailure = ex1;
                     }
 
                     // Checked after each table, so a stop request only takes effect once the
@@ -212,14 +214,18 @@ namespace SOAP3
                     if (pgProgress.Stop) break;
                 }
 
+                if (tableFailure != null) throw new InvalidOperationException("Importing table data failed.", tableFailure);
+
                 ms.Close();
                 stuff.Close();
             }
             catch (Exception ex)
-            { }
+            { throw; }
             finally
             {
                 pgProgress.Close();
+                ms.Close();
+                stuff.Close();
             }
         }
 
@@ -289,9 +295,8 @@ namespace SOAP3
                             foreach (System.Data.DataRow r in ds.Tables[sTable].Rows)
                             {
                                 pgProgress.Progress = "Importing " + datatype + " (" + (((iCounter+=1) * 100.0 / iSize).ToString("0.0")) + ")";
-                                // Rows up to and including the 119,999th are skipped. Only rows
-                                // from the 120,000th onward are written.
-                                if (iCounter >= 120000)
+                                // Every row from the first onward is written.
+                                if (iCounter >= 1)
                                 {
                                     long paymentId;
                                     // Rows whose PaymentID does not parse as an integer are
@@ -317,6 +322,7 @@ namespace SOAP3
                 }
                 catch (Exception ex) { 
                     string exm=ex.Message;
+                    throw;
                 }
                 finally
                 {
@@ -336,9 +342,8 @@ namespace SOAP3
             {
                 lSnomedCodes.Add("Unknown if ever".ToLower(), "266927001");
                 lSnomedCodes.Add("Every Day".ToLower(), "449868002");
-                // This code value ends in a trailing space, which is returned as part of the
-                // string.
-                lSnomedCodes.Add("Some Days".ToLower(), "428041000124106 ");
+                // This code value is returned exactly as written.
+                lSnomedCodes.Add("Some Days".ToLower(), "428041000124106");
                 lSnomedCodes.Add("Former Smoker".ToLower(), "8517006");
                 lSnomedCodes.Add("Never Smoked".ToLower(), "266919005");
                 lSnomedCodes.Add("Heavy Smoker".ToLower(), "428071000124103");
