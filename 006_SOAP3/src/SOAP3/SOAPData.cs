@@ -537,8 +537,7 @@ namespace SOAP3
             try
             {
                 String sCmd = "DELETE FROM " + sTable + " WHERE PatientID=" + nPatientID.ToString();
-                ExecuteDataCommand(sCmd);
-                bResult = true;
+                bResult = ExecuteDataCommand(sCmd);
             }
             catch { }
             return bResult;
@@ -759,6 +758,7 @@ namespace SOAP3
             if (SqlServerImages == null)
                 return "";
 
+            SqlDataReader dr = null;
             int nTries = 0;
             while (nTries++ < 2)
             {
@@ -766,7 +766,7 @@ namespace SOAP3
                 {
                     SqlCommand cmd = new SqlCommand(sCmd, SqlServerImages);
                     cmd.CommandTimeout = 120;
-                    SqlDataReader dr = cmd.ExecuteReader();
+                    dr = cmd.ExecuteReader();
                     StringBuilder sb = new StringBuilder();
 
                     bool bColumns = true;
@@ -812,6 +812,8 @@ namespace SOAP3
                 }
                 catch (Exception ex)
                 {
+                    if (dr != null)
+                        dr.Close();
                     Thread.Sleep(1000);
                 }
             }
