@@ -15,9 +15,9 @@ namespace SOAP3
             Name = sName;
             Type = sType;
 
-            // Lengths above 9000 become MAX because SQL Server character columns allow at most
+            // Lengths above 8000 become MAX because SQL Server character columns allow at most
             // 8000 fixed. A non-numeric sLength throws a FormatException here.
-            if(Convert.ToInt32(sLength)>9000)
+            if(Convert.ToInt32(sLength)>8000)
             {
                 Length = "MAX";
             }
