@@ -167,6 +167,7 @@ namespace SOAPImageControls
 							gpr = RoundedRectangle.Create(this.ClientRectangle, 5);
 							pe.Graphics.SetClip(gpr);
 							pe.Graphics.DrawImage(((SOAPImageControl)this.Parent).BaseImageHighlighted, this.ClientRectangle, rcfHighlightRect, GraphicsUnit.Pixel);
+							gpr.Dispose();
 							break;
 						case SOAPImageControl.eStyle.Rectangle:
 							pe.Graphics.DrawImage(((SOAPImageControl)this.Parent).BaseImageHighlighted, this.ClientRectangle, rcfHighlightRect, GraphicsUnit.Pixel);
@@ -176,6 +177,7 @@ namespace SOAPImageControls
 							pthEllipse.AddEllipse(this.ClientRectangle);
 							pe.Graphics.SetClip(pthEllipse);
 							pe.Graphics.DrawImage(((SOAPImageControl)this.Parent).BaseImageHighlighted, this.ClientRectangle, rcfHighlightRect, GraphicsUnit.Pixel);
+							pthEllipse.Dispose();
 							break;
 					}
 				}
