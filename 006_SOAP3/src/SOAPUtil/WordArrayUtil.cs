@@ -182,9 +182,8 @@ namespace SOAPUtil
         /// <param name="nOffset">Offset into the UInt16 array to write.</param>
         public static void NumToWordArrayLSB(Int16 Value, UInt16[] aOutput, Int32 nOffset)
         {
-            // Two words are written for a 16-bit value, so a negative sign carries into the upper
-            // word: -1 gives {0xFFFF, 0xFFFF}.
-            pvtNumToWordArrayLSB(Value, 2, true, aOutput, nOffset);
+            // One word is written for a 16-bit value: -1 gives {0xFFFF}.
+            pvtNumToWordArrayLSB(Value, 1, true, aOutput, nOffset);
         }
         /// <summary>
         /// Converts signed 32 bit to a word array
@@ -194,7 +193,7 @@ namespace SOAPUtil
         /// <param name="nOffset">Offset into the UInt16 array to write.</param>
         public static void NumToWordArrayLSB(Int32 Value, UInt16[] aOutput, Int32 nOffset)
         {
-            pvtNumToWordArrayLSB(Value, 4, true, aOutput, nOffset);
+            pvtNumToWordArrayLSB(Value, 2, true, aOutput, nOffset);
         }
         /// <summary>
         /// Converts signed 64 bit to a word array
@@ -204,7 +203,8 @@ namespace SOAPUtil
         /// <param name="nOffset">Offset into the UInt16 array to write.</param>
         public static void NumToWordArrayLSB(Int64 Value, UInt16[] aOutput, Int32 nOffset)
         {
-            pvtNumToWordArrayLSB(Value, 8, true, aOutput, nOffset);
+            for (Int32 nWord = 0; nWord < 4; nWord++)
+                aOutput[nOffset + nWord] = (UInt16)((Value >> (16 * nWord)) & 0xFFFF);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace SOAPUtil
             {
                 bSigFlag = true;
                 // Negative values are shifted up by 2^(16*nNumWords-1) here and get 0x8000 in the
-                // top word below; together these give two's complement. For Int16 -1 over two
+                // top word below; together these give two's complement. For Int32 -1 over two
                 // words: -1 + 2^31 = 0x7FFFFFFF, top word 0x7FFF | 0x8000 = 0xFFFF.
                 Value += (Int64)(System.Math.Pow(65536.0, (double)nNumWords) / 2.0);
             }
