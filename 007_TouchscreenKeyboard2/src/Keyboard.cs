@@ -95,6 +95,7 @@ namespace TouchscreenKeyboard2
             }
             catch
             {
+                throw;
             }
         }
 
