@@ -12,5 +12,19 @@ namespace SOAPUtil.Tests
 			Assert.Equal((ushort)0x58E5, ByteArrayUtil.CRCUpdate(0, "A"));
 			Assert.Equal("12739", ByteArrayUtil.CRCUpdate(0, "123456789").ToString("00000"));
 		}
+
+		[Fact]
+		public void NumbersGoIntoByteAndWordArraysLowPartFirst()
+		{
+			byte[] aBytes = new byte[8];
+			ByteArrayUtil.NumToByteArrayLSB(0x0123456789ABCDEFL, aBytes, 0);
+			Assert.Equal(new byte[] { 0xEF, 0xCD, 0xAB, 0x89, 0x67, 0x45, 0x23, 0x01 }, aBytes);
+
+			// A signed value takes as many words as it has: -1 as Int32 fills two and leaves the third alone.
+			ushort[] aWords = new ushort[] { 7, 7, 7 };
+			WordArrayUtil.NumToWordArrayLSB(-1, aWords, 0);
+			Assert.Equal(new ushort[] { 0xFFFF, 0xFFFF, 7 }, aWords);
+			Assert.Equal(-1L, WordArrayUtil.WordArrayToNumLSB(aWords, 0, 2, true));
+		}
 	}
 }

@@ -40,5 +40,20 @@ namespace SOAPUtil.Tests
 			Exception ex = Assert.Throws<Exception>(() => new DataReader(Rows.Replace("plain", "plane") + "<SHA>" + sha + "</SHA>"));
 			Assert.Equal("CheckSum Error", ex.Message);
 		}
+
+		[Fact]
+		public void AddColumnsAndAddRowFillATable()
+		{
+			// The header item "Note" has no type and is skipped; money comes with four decimals and loses two.
+			DataReader dr = new DataReader("ID,System.Int32~Note~Fee,System.Decimal\n1~x~12.3400\n2~y~5\n");
+			System.Data.DataTable dt = new System.Data.DataTable();
+			dr.AddColumns(dt);
+			Assert.Equal("ID", dt.Columns[0].ColumnName);
+			Assert.Equal(typeof(decimal), dt.Columns["Fee"].DataType);
+			while (dr.ReadLine() != null)
+				dr.AddRow(dt);
+			Assert.Equal(12.34m, dt.Rows[0]["Fee"]);
+			Assert.Equal(0m, dt.Rows[1]["Fee"]);
+		}
 	}
 }
