@@ -61,7 +61,7 @@ namespace SOAP3.Controls.Tests
 
 		DataReader StoredRow(string sICD9)
 		{
-			DataReader dRead = new DataReader(mSD.GetDataRow("SELECT DiagnosisText, ICD9, Snomed, Type FROM Diagnosis WHERE ICD9='" + sICD9 + "'"));
+			DataReader dRead = new DataReader(mSD.GetDataRow("SELECT DiagnosisText, ICD9, Modifier, Snomed, Type FROM Diagnosis WHERE ICD9='" + sICD9 + "'"));
 			Assert.NotNull(dRead.ReadLine());
 			return dRead;
 		}
@@ -107,8 +107,10 @@ namespace SOAP3.Controls.Tests
 			Assert.NotNull(GridRow(sICD9));
 
 			GridRow(sICD9).Cells["DiagnosisText"].Value = sTerm + " edited";
+			GridRow(sICD9).Cells["Modifier"].Value = "25";
 			((Button)Find("btnSave")).PerformClick();
 			Assert.Equal(sTerm + " edited", StoredRow(sICD9)["DiagnosisText"]);
+			Assert.Equal("25", StoredRow(sICD9)["Modifier"]);
 		}
 
 		[Fact]

@@ -97,6 +97,12 @@ namespace SOAP3.Tests
 			Assert.Equal(nVisit, sd.CheckVisitToday(4101, DateTime.Now));
 			Assert.Equal(-1, sd.CheckVisitToday(4101, DateTime.Now.AddDays(-1)));
 			Assert.Equal(nVisit, sd.GetLatestVisit());
+
+			// The day's last minute counts, seconds and all.
+			nVisit = sd.AddNewVisit(4101, "", DateTime.Today.AddDays(-2).AddSeconds(86390));
+			Assert.Equal(nVisit, sd.CheckVisitToday(4101, DateTime.Today.AddDays(-2)));
+			// A tilde in a value stays a tilde; only the quotes inside the value are doubled.
+			Assert.Equal("1, 'a~b''c', 2", sd.ProcessStringForSQL("1, 'a~b'c', 2"));
 		}
 
 		[Fact]
