@@ -55,7 +55,11 @@ namespace DataPortal.Tests
             try
             {
                 string sMsg;
-                Assert.False(new DirectMailConnect("127.0.0.1", ds.Port, "clinic@direct.test", "pw1").Send(new[] { "nobody@direct.test" }, "s", "b", null, out sMsg));
+                DirectMailConnect dmc = new DirectMailConnect("127.0.0.1", ds.Port, "clinic@direct.test", "pw1");
+                Assert.False(dmc.Send(new[] { "nobody@direct.test" }, "s", "b", null, out sMsg));
+                Assert.Equal("unknown recipient", sMsg);
+                // The same connector signs in again; one refused recipient of two fails the send.
+                Assert.False(dmc.Send(new[] { "lab@direct.test", "nobody@direct.test" }, "s", "b", null, out sMsg));
                 Assert.Equal("unknown recipient", sMsg);
 
                 DirectMailConnect.ReceivedMessage rm = new DirectMailConnect("127.0.0.1", ds.Port, "lab@direct.test", "wrong").Receive();
