@@ -108,6 +108,43 @@ namespace TRMPreview.Tests
 			Assert.StartsWith("-", table.BaseRects["2_1310_AZ_Headroom"].Text);
 		}
 
+		[Fact]
+		public void AnOpmReportAtOneWavelengthShowsEachFibersWorstState()
+		{
+			// Only 1310 nm measured, while the rules also have 1550 nm limits; fibre 1 passes A->Z and
+			// is marginal Z->A (2.8 dB of a 3.0 dB budget with a 0.3 dB margin).
+			File.WriteAllText(Path.Combine(Cable, "C1.opm"), "Job=Demo\nEnd1=SiteA\nEnd2=SiteB\nCable=C1\nFiberType=Singlemode\nLength=3000\n" +
+				"Date=2026-12-01T10:00:00\nRules=Link-SM:Cabling,TIA-568-SM:Cabling\nOLTS,1,1310,AZ,-11.0,-10.0\nOLTS,1,1310,ZA,-12.8,-10.0\n" +
+				"OLTS,2,1310,AZ,-14.5,-10.0\n");
+
+			Host.BuildReport(Doc, Host.Files(msDir), false);
+
+			OLTS_Table table = Find<OLTS_Table>(Doc.Pages[0]);
+			Assert.Equal("Marginal", table.BaseRects["1_PF"].Text);
+			Assert.Equal("Fail", table.BaseRects["2_PF"].Text);
+		}
+
+		[Fact]
+		public void PhotosOfAFiberShowEvenWithASecondOrADamagedPhoto()
+		{
+			string photo = Path.Combine(Cable, "SiteA_SiteB_C1_1_photo.png");
+			File.Copy(photo, Path.Combine(Cable, "SiteA_SiteB_C1_1_photo2.png"));
+			File.WriteAllText(Path.Combine(Cable, "SiteA_SiteB_C1_2_photo.png"), "not a picture");
+			Jalvinor.CF.TestData.TreeItem item = new Jalvinor.CF.TestData.TreeItem();
+			item.RootFolder = Cable;
+			item.Display = Path.GetFileName(photo);
+			item.Type = Jalvinor.CF.Settings.ResultsItemType.Image;
+			foreach (string f in new[] { "SiteA_SiteB_C1_1_photo.png", "SiteA_SiteB_C1_1_photo2.png", "SiteA_SiteB_C1_2_photo.png" })
+				item.Files.Add(new Jalvinor.CF.TestData.FileItem(Path.Combine(Cable, f)));
+			item.HighlightedItem = 1;
+
+			Doc.ItemSelected(item);
+			Doc.SavePDF(Path.Combine(msDir, "photos.pdf"));
+
+			Assert.Single(Doc.Pages);
+			Assert.True(Doc.Pages[0].ContainsData);
+		}
+
 		List<string> Cells<T>() where T : BaseTable
 		{
 			List<string> texts = new List<string>();
