@@ -81,22 +81,22 @@ namespace SOAP3
             pgProgress.Show();
             pgProgress.Progress = "Importing Data";
 
-            System.IO.Compression.GZipStream ms = new System.IO.Compression.GZipStream(System.IO.File.Open(sFileName, System.IO.FileMode.Open), System.IO.Compression.CompressionMode.Decompress);
+            System.IO.Compression.GZipStream gzBackup = new System.IO.Compression.GZipStream(System.IO.File.Open(sFileName, System.IO.FileMode.Open), System.IO.Compression.CompressionMode.Decompress);
 
-            System.IO.MemoryStream stuff = new System.IO.MemoryStream();
+            System.IO.MemoryStream msXml = new System.IO.MemoryStream();
 
             try
             {
                 // The whole decompressed backup is held in memory before ReadXml, so memory use
                 // grows with the size of the uncompressed backup.
-                ms.CopyTo(stuff);
+                gzBackup.CopyTo(msXml);
 
                 // The stream has to be rewound after CopyTo, otherwise ReadXml would start at the
                 // end and read nothing.
-                stuff.Seek(0, System.IO.SeekOrigin.Begin);
+                msXml.Seek(0, System.IO.SeekOrigin.Begin);
 
                 System.Data.DataSet ds = new System.Data.DataSet();
-                ds.ReadXml(stuff);
+                ds.ReadXml(msXml);
 
                 pgProgress.Progress = "Clearing";
                 //clear tables
@@ -215,17 +215,12 @@ namespace SOAP3
                 }
 
                 if (tableFailure != null) throw new InvalidOperationException("Importing table data failed.", tableFailure);
-
-                ms.Close();
-                stuff.Close();
             }
-            catch (Exception ex)
-            { throw; }
             finally
             {
                 pgProgress.Close();
-                ms.Close();
-                stuff.Close();
+                gzBackup.Close();
+                msXml.Close();
             }
         }
 
@@ -319,10 +314,6 @@ namespace SOAP3
                             }
                         }
                     }
-                }
-                catch (Exception ex) { 
-                    string exm=ex.Message;
-                    throw;
                 }
                 finally
                 {

@@ -128,12 +128,6 @@ namespace DataPortal.QRDAExt
                 //Remove blank Xmlns
                 OutFormattedXml = OutFormattedXml.Replace("xmlns=\"\"", "");
             }
-            catch (Exception ex)
-            {
-                // The exception is rethrown so callers can tell a failure from an empty result.
-                ex.ToString();
-                throw;
-            }
             finally
             {
                 // Both readers are closed whether or not the transform succeeded; setting them to

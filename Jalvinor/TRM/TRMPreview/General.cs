@@ -56,14 +56,7 @@ namespace Jalvinor.TRM.TRMPreview
 		/// </summary>
 		internal static void SaveFile(CTrace oTrace, string sFileName)
 		{
-			try
-			{
-				SaveFile(oTrace, sFileName, false);
-			}
-			catch
-			{
-				throw;
-			}
+			SaveFile(oTrace, sFileName, false);
 		}
 
         internal static string UserGuidePath
