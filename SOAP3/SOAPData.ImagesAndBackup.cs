@@ -363,7 +363,6 @@ namespace SOAP3
                                 size = fs.Read(data, 0, data.Length);
                                 s.Write(data, 0, size);
                             }
-                            fs.Close();
                         }
                         s.CloseEntry();
                         s.Close();
@@ -517,7 +516,6 @@ namespace SOAP3
                         size = fs.Read(data, 0, data.Length);
                         s.Write(data, 0, size);
                     }
-                    fs.Close();
                 }
                 s.CloseEntry();
                 s.Close();

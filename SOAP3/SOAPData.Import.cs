@@ -290,27 +290,23 @@ namespace SOAP3
                             foreach (System.Data.DataRow r in ds.Tables[sTable].Rows)
                             {
                                 pgProgress.Progress = "Importing " + datatype + " (" + (((iCounter+=1) * 100.0 / iSize).ToString("0.0")) + ")";
-                                // Every row from the first onward is written.
-                                if (iCounter >= 1)
+                                long paymentId;
+                                // Rows whose PaymentID does not parse as an integer are
+                                // skipped. Parsing with the invariant culture keeps the id's
+                                // digits the same whatever the locale.
+                                if (!long.TryParse(Convert.ToString(r["PaymentID"], System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out paymentId)) continue;
+                                Dictionary<string, string> columnsToUpdate = new Dictionary<string, string>();
+                                foreach (System.Data.DataColumn c in ds.Tables[0].Columns)
                                 {
-                                    long paymentId;
-                                    // Rows whose PaymentID does not parse as an integer are
-                                    // skipped. Parsing with the invariant culture keeps the id's
-                                    // digits the same whatever the locale.
-                                    if (!long.TryParse(Convert.ToString(r["PaymentID"], System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out paymentId)) continue;
-                                    Dictionary<string, string> columnsToUpdate = new Dictionary<string, string>();
-                                    foreach (System.Data.DataColumn c in ds.Tables[0].Columns)
+                                    if (c.ColumnName == "Description" || c.ColumnName == "Amount" || c.ColumnName == "Amount2" || c.ColumnName == "Charge" || c.ColumnName=="Type" || c.ColumnName=="Reference" || c.ColumnName=="Source" || c.ColumnName=="Deleted")
                                     {
-                                        if (c.ColumnName == "Description" || c.ColumnName == "Amount" || c.ColumnName == "Amount2" || c.ColumnName == "Charge" || c.ColumnName=="Type" || c.ColumnName=="Reference" || c.ColumnName=="Source" || c.ColumnName=="Deleted")
-                                        {
-                                            columnsToUpdate.Add(c.ColumnName, ProcessStringForSQL(r[c.ColumnName].ToString()));
-                                        }
+                                        columnsToUpdate.Add(c.ColumnName, ProcessStringForSQL(r[c.ColumnName].ToString()));
                                     }
-                                    // Updates the existing row by PaymentID. No new row is ever
-                                    // inserted here.
-                                    string sCommand = BuildUpdateString(columnsToUpdate, sTable) + " WHERE PaymentID=" + paymentId.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                                    ExecuteDataCommand(sCommand);
                                 }
+                                // Updates the existing row by PaymentID. No new row is ever
+                                // inserted here.
+                                string sCommand = BuildUpdateString(columnsToUpdate, sTable) + " WHERE PaymentID=" + paymentId.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                                ExecuteDataCommand(sCommand);
                             }
                         }
                     }

@@ -523,9 +523,7 @@ namespace SOAP3
             }
             else
             {
-                DataReader dr = new DataReader(sRow);
-                dr.ReadLine();
-                sDateAccident = dr["DateOfAccident"];
+                sDateAccident = drAccident["DateOfAccident"];
             }
 
             return sDateAccident;

@@ -378,14 +378,7 @@ namespace SOAP3.Controls
         {
             if( !sd.CheckPermissions( true, SOAPData.permissiontypes._Administration, 2 ) ) return;
 
-            if( this.nDiagnosisChangedRow >= 0 )
-            {
-                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["DiagnosisText"].Value = this.txtDiagnosis.Text.Trim();
-                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD9"].Value = this.txtICD9.Text.Trim();
-                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD10"].Value = this.txtICD10.Text.Trim();
-                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["Modifier"].Value = this.txtModifier.Text.Trim();
-                this.nDiagnosisChangedRow = -1;
-            }
+            this.StoreChangedDiagnosis();
 
             foreach( DataGridViewRow dr in this.dgDiagnosis.Rows )
             {
@@ -412,6 +405,19 @@ namespace SOAP3.Controls
             if( this.IgnoreEvents ) return;
             this.nDiagnosisChangedRow = this.nDisplayedRow;
             this.EnableButtons();
+        }
+
+        // Text-box edits of the displayed row go into its grid cells.
+        private void StoreChangedDiagnosis()
+        {
+            if( this.nDiagnosisChangedRow >= 0 ) 
+            {
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["DiagnosisText"].Value = this.txtDiagnosis.Text.Trim();
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD9"].Value = this.txtICD9.Text.Trim();
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD10"].Value = this.txtICD10.Text.Trim();
+                dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["Modifier"].Value = this.txtModifier.Text.Trim();
+            }
+            this.nDiagnosisChangedRow = -1;
         }
 
         private void dgDiagnosis_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
@@ -459,16 +465,7 @@ namespace SOAP3.Controls
                     }
                 }
 
-                if( this.nDiagnosisChangedRow >= 0 ) 
-                {
-                    dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["DiagnosisText"].Value = this.txtDiagnosis.Text.Trim();
-                    dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD9"].Value = this.txtICD9.Text.Trim();
-                    dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["ICD10"].Value = this.txtICD10.Text.Trim();
-                    dgDiagnosis.Rows[ this.nDiagnosisChangedRow ].Cells["Modifier"].Value = this.txtModifier.Text.Trim();
-                }
-
-
-                this.nDiagnosisChangedRow = -1;
+                this.StoreChangedDiagnosis();
 
                 this.IgnoreEvents = true;
                 this.txtDiagnosis.Text = dr.Cells["DiagnosisText"].Value.ToString();

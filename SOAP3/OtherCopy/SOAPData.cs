@@ -580,9 +580,7 @@ namespace SOAP3
             }
             else
             {
-                DataReader dr1 = new DataReader(sDataRow);
-                dr1.ReadLine();
-                sDOA = dr1["DateOfAccident"];
+                sDOA = dr0["DateOfAccident"];
             }
             return sDOA;
         }
