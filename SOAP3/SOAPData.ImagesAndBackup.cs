@@ -350,6 +350,7 @@ namespace SOAP3
 
                         ZipEntry entry = new ZipEntry("Data.bak");
                         entry.DateTime = DateTime.Now;
+                        entry.AESKeySize = 256;
                         s.PutNextEntry(entry);
 
                         byte[] data = new byte[65535];
@@ -505,6 +506,7 @@ namespace SOAP3
                 s.Password = zipPW;
 
                 ZipEntry entry = new ZipEntry(sFile + ".bak");
+                entry.AESKeySize = 256;
                 s.PutNextEntry(entry);
 
                 byte[] data = new byte[65535];

@@ -534,6 +534,7 @@ namespace SOAP3
                     zipFile.SetLevel(9);
                     zipFile.Password = zipPW;
                     ZipEntry tEntry = new ZipEntry(sDatabase + ".bak");
+                    tEntry.AESKeySize = 256;
                     zipFile.PutNextEntry(tEntry);
                     byte[] buffer = new byte[65535];
                     int i2 = 1;

@@ -66,6 +66,7 @@ namespace SOAP3.Tests
 
 			var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(sZip);
 			Assert.True(zip.GetEntry("Data.bak").Size > 0);
+			Assert.Equal(256, zip.GetEntry("Data.bak").AESKeySize);
 			zip.Close();
 		}
 
@@ -342,6 +343,7 @@ namespace SOAP3.Tests
 			NoBoxes(() => sd.ExportImageDatabase(sFolder, new System.Collections.Generic.List<string> { "ClientImages00084" }));
 			var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(sFolder, "ClientImages00084.zip"));
 			Assert.True(zip.GetEntry("ClientImages00084.bak").Size > 0);
+			Assert.Equal(256, zip.GetEntry("ClientImages00084.bak").AESKeySize);
 			zip.Close();
 
 			// A database with no backup yet is backed up at the next open, once the user agrees.
@@ -361,6 +363,7 @@ namespace SOAP3.Tests
 			Assert.Single(sd.ImageDatabases, "ClientImages00084");
 			zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(sBackup, DateTime.Now.ToString("yyyyMMdd") + "ClientImages00084-Scans.zip"));
 			Assert.True(zip.GetEntry("ClientImages00084.bak").Size > 0);
+			Assert.Equal(256, zip.GetEntry("ClientImages00084.bak").AESKeySize);
 			zip.Close();
 		}
 
