@@ -145,6 +145,33 @@ namespace TRMPreview.Tests
 			Assert.True(Doc.Pages[0].ContainsData);
 		}
 
+		[Fact]
+		public void TwoLoopsOnAPageGiveTheirCopiesInOrderPerWavelength()
+		{
+			string dir = TRMRegistry.TemplatePath, loops = Path.Combine(dir, "Elements", "TwoLoops.xml"), fiber = Path.Combine(dir, "LoopsFiber.xml");
+			File.WriteAllText(loops, "<Template version=\"1.0.0.0\"><Body><Foreach Alignment=\"Top\"><Label Text=\"A\" Alignment=\"Left\"/></Foreach>" +
+				"<Foreach Alignment=\"Top\"><Label Text=\"B\" Alignment=\"Left\"/></Foreach></Body></Template>");
+			File.WriteAllText(fiber, File.ReadAllText(Path.Combine(dir, "ResultsFiber.xml")).Replace("</Body>", "<Template FileName=\"TwoLoops.xml\" Section=\"SingleMode\"/></Body>"));
+			try
+			{
+				Host.BuildReport(Doc, Host.Files(msDir), false);
+				Doc.Templates.Clear();
+				Doc.LoadTemplates(new[] { "LoopsFiber.xml" }, Document.CulturePath.ProgramCulture);
+				Doc.ProcessPages(false, false, false);
+			}
+			finally
+			{
+				File.Delete(loops);
+				File.Delete(fiber);
+			}
+
+			List<string> copies = new List<string>();
+			foreach (Element e in Doc.Pages[0].Children)
+				if (e.Text == "A" || e.Text == "B")
+					copies.Add(e.Text + e.Wavelength);
+			Assert.Equal(new[] { "A1310S", "A1550S", "B1310S", "B1550S" }, copies.ToArray());
+		}
+
 		List<string> Cells<T>() where T : BaseTable
 		{
 			List<string> texts = new List<string>();

@@ -2435,10 +2435,10 @@ namespace Jalvinor.TRM.TRMPreview
         private void ProcessLoops(PageElement page)
         {
             Element p = null;
+            int nIndex = 0;
             foreach (Element element in mlLoops.Keys)
             {
                 Element parent = element.Parent;
-                int nIndex = 0;
                 if (p == null)
                 {
                     p = parent;
