@@ -145,31 +145,45 @@ namespace TRMPreview.Tests
 			Assert.True(Doc.Pages[0].ContainsData);
 		}
 
-		[Fact]
-		public void TwoLoopsOnAPageGiveTheirCopiesInOrderPerWavelength()
+		// Builds the report with a fiber template that adds the elements to ResultsFiber.xml's body.
+		void BuildWithFiberElements(string elements)
 		{
-			string dir = TRMRegistry.TemplatePath, loops = Path.Combine(dir, "Elements", "TwoLoops.xml"), fiber = Path.Combine(dir, "LoopsFiber.xml");
-			File.WriteAllText(loops, "<Template version=\"1.0.0.0\"><Body><Foreach Alignment=\"Top\"><Label Text=\"A\" Alignment=\"Left\"/></Foreach>" +
-				"<Foreach Alignment=\"Top\"><Label Text=\"B\" Alignment=\"Left\"/></Foreach></Body></Template>");
-			File.WriteAllText(fiber, File.ReadAllText(Path.Combine(dir, "ResultsFiber.xml")).Replace("</Body>", "<Template FileName=\"TwoLoops.xml\" Section=\"SingleMode\"/></Body>"));
+			string fiber = Path.Combine(TRMRegistry.TemplatePath, "ExtraFiber.xml");
+			File.WriteAllText(fiber, File.ReadAllText(Path.Combine(TRMRegistry.TemplatePath, "ResultsFiber.xml")).Replace("</Body>", elements + "</Body>"));
 			try
 			{
 				Host.BuildReport(Doc, Host.Files(msDir), false);
 				Doc.Templates.Clear();
-				Doc.LoadTemplates(new[] { "LoopsFiber.xml" }, Document.CulturePath.ProgramCulture);
+				Doc.LoadTemplates(new[] { "ExtraFiber.xml" }, Document.CulturePath.ProgramCulture);
 				Doc.ProcessPages(false, false, false);
 			}
 			finally
 			{
-				File.Delete(loops);
 				File.Delete(fiber);
 			}
+		}
+
+		[Fact]
+		public void TwoLoopsOnAPageGiveTheirCopiesInOrderPerWavelength()
+		{
+			BuildWithFiberElements("<Foreach Section=\"SingleMode\"><Label Text=\"A\" Alignment=\"Left\"/></Foreach>" +
+				"<Foreach Section=\"SingleMode\"><Label Text=\"B\" Alignment=\"Left\"/></Foreach>");
 
 			List<string> copies = new List<string>();
 			foreach (Element e in Doc.Pages[0].Children)
 				if (e.Text == "A" || e.Text == "B")
 					copies.Add(e.Text + e.Wavelength);
 			Assert.Equal(new[] { "A1310S", "A1550S", "B1310S", "B1550S" }, copies.ToArray());
+		}
+
+		[Fact]
+		public void ALabelCutToItsMaxLengthIsSizedForTheCutText()
+		{
+			BuildWithFiberElements("<Label Text=\"Fiber under test\" MaxLength=\"12\" Alignment=\"Top\"/><Label Text=\"Fiber under...\" Alignment=\"Top\"/>");
+
+			List<Element> labels = Doc.Pages[0].Children.FindAll(e => e.Text == "Fiber under...");
+			Assert.Equal(2, labels.Count);
+			Assert.Equal(labels[1].Width, labels[0].Width);
 		}
 
 		List<string> Cells<T>() where T : BaseTable

@@ -21,6 +21,21 @@ namespace Jalvinor.TRM.TRMPreview
 
         internal override void SizeElement(XGraphics xgr)
         {
+            //	Test Length
+            if (MaxLength > 0)
+            {
+                // Cuts Text at the last space or punctuation within MaxLength, unless that break
+                // falls more than ten characters short of the limit. With MaxLength 30, a break at
+                // 25 keeps 25 characters plus "...", while a break at 15 keeps all 30.
+                int n;
+                if (Text.Length > MaxLength)
+                {
+                    n = Text.Substring(0,MaxLength).LastIndexOfAny(" .,;".ToCharArray());
+                    if (n < 0 || n < MaxLength - 10) n = MaxLength;
+                    Text = Text.Substring(0,n) + "...";
+                }
+            }
+
             string txt = this.Text;	//	default...
 
             // Placeholder {n} takes the nth parameter: "wavelength" inserts the document's
@@ -47,21 +62,6 @@ namespace Jalvinor.TRM.TRMPreview
                     }
                 }
             }
-            //	Test Length
-            if (MaxLength > 0)
-            {
-                // Cuts Text at the last space or punctuation within MaxLength, unless that break
-                // falls more than ten characters short of the limit. With MaxLength 30, a break at
-                // 25 keeps 25 characters plus "...", while a break at 15 keeps all 30.
-                int n;
-                if (Text.Length > MaxLength)
-                {
-                    n = Text.Substring(0,MaxLength).LastIndexOfAny(" .,;".ToCharArray());
-                    if (n < 0 || n < MaxLength - 10) n = MaxLength;
-                    Text = Text.Substring(0,n) + "...";
-                }
-            }
-
             // Spaces are measured as '#', so each counts with the width of that glyph.
             txt = txt.Replace(" ", "#");
             SizeF size = XConvert.SizeF(xgr.MeasureString(txt,Font));
