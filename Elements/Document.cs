@@ -283,6 +283,7 @@ namespace Elements
 			// one.
 			int nDataIndexSave = page.DataIndex; //save incase a new page is inserted
 			bool	bEvaluateHeaderFooter = false;
+			Element	eRetried = null;
 			for (int i=0;i<eElementContainer[nFiber].Children.Count;i++)
 			{
 				Element	eKid = eElementContainer[nFiber].Children[i];
@@ -308,8 +309,13 @@ namespace Elements
 						case LayoutActions.ResetPage:
 							{//create new page that element will belong to
 								// The element did not fit. It is tried again on a fresh page. If
-								// it cannot fit on an empty page either, this repeats for as long
-								// as it keeps failing.
+								// it cannot fit on an empty page either, it is placed there as it is.
+								if (eKid == eRetried)
+								{
+									page.AddElement(eKid);
+									break;
+								}
+								eRetried = eKid;
 								i--; //reprocess this child
 								page = AddPage();
 								page.DataIndex = nDataIndexSave;
